@@ -1,0 +1,24 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Syncfusion.SfPdfViewer.XForms;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace iReports360.Views.Documents
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class PdfViewer : ContentPage
+    {
+        public PdfViewer()
+        {
+            InitializeComponent();
+            var path = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "ProductsMterials"), "dd.pdf");
+            FileStream fileStream = new FileStream(path, FileMode.Open, FileAccess.Read);
+            Assembly assembly = typeof(App).GetTypeInfo().Assembly;
+            Stream inputStream = assembly.GetManifestResourceStream(path);
+            pdfViewerControl.LoadDocument(fileStream);
+
+        }
+    }
+}

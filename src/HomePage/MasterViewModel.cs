@@ -1,0 +1,305 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Windows.Input;
+using iReports360.Data;
+using iReports360.Portable;
+using iReports360.Portable.Data;
+using iReports360.Portable.Loading;
+using iReports360.Portable.Model;
+using iReports360.Sqlite;
+using iReports360.Views.Documents;
+using iReports360.Views.Login;
+using iReports360.Views.VisitsV;
+using Newtonsoft.Json;
+using Rg.Plugins.Popup.Services;
+using SQLite;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace iReports360.Views.HomePage
+{
+    public class MasterViewModel
+    {
+        public MasterViewModel()
+        {
+        }
+
+
+        public ICommand NavigationCommand => new Command(value =>
+        {
+            MasterDetailPage masterDetailPage = Application.Current.MainPage as MasterDetailPage;
+            NavigationPage navigationPage = masterDetailPage.Detail as NavigationPage;
+            masterDetailPage.IsPresented = false;
+
+            var eee = value as string;
+            switch (eee)
+            {
+                case "1":
+                {
+                    navigationPage.PushAsync(new Main());
+                    break;
+                }
+                case "2":
+                {
+                    navigationPage.PushAsync(new AddVisit());
+                    break;
+                }
+                case "3":
+                {
+                    navigationPage.PushAsync(new AllVisitsV());
+                    break;
+                }
+                case "4":
+                {
+                    navigationPage.PushAsync(new AllChecksV());
+                    break;
+                }
+                case "6":
+                {
+                    RefreshLists();
+                    break;
+                }
+                case "7":
+                {
+                    navigationPage.PushAsync(new AllChecksOnline());
+                    break;
+                }
+                case "8":
+                {
+                    GetFiles();
+                    break;
+                }
+                case "81":
+                {
+                    navigationPage.PushAsync(new ProductsMaterialV());
+                    break;
+                }
+                case "10":
+                {
+                    navigationPage.PushAsync(new AllChecksMap());
+                    break;
+                }
+                case "9":
+                {                
+                    var dbrepository = new DBRepository();
+
+                    var conn1 = DependencyService.Get<ISQLite>().GetConnection();
+
+                    conn1.DeleteAll<UsersM>();
+                    conn1.DeleteAll<Doubles>();
+                    conn1.DeleteAll<VisitTypes>();
+                    conn1.DeleteAll<Contacts>();
+                    conn1.DeleteAll<Visits>();
+                    conn1.DeleteAll<Products>();
+                    conn1.DeleteAll<VisitsProducts>();
+                    conn1.DeleteAll<VisitsProductsTMP>();
+                    Application.Current.MainPage = new LoginPage();
+                    break;
+                }
+            }
+        }
+        );
+        private async void RefreshLists()
+        {
+            var loadingPage = new LoadingG();
+            PopupNavigation.PushAsync(loadingPage);
+
+            var dbr = new DBRepository();
+            var conn = DependencyService.Get<ISQLite>().GetConnection();
+
+            conn.DeleteAll<Doubles>();
+            conn.DeleteAll<VisitTypes>();
+            conn.DeleteAll<Contacts>();
+            conn.DeleteAll<Products>();
+
+            var dbr3 = new DBRepository();
+            GetDoubles(int.Parse(dbr3.GetUsersID()));
+            GetVisitsTypes(int.Parse(dbr3.GetUsersID()));
+            GetContacts(int.Parse(dbr3.GetUsersID()));
+            GetProducts(int.Parse(dbr3.GetUsersID()));
+
+            ShowToast.ShowAsInfo("Data refreshed successfully.");
+            await PopupNavigation.RemovePageAsync(loadingPage);
+        }
+
+        private async void GetFiles()
+        {
+            var loadingPage = new LoadingG();
+            PopupNavigation.PushAsync(loadingPage);
+
+            var conn = DependencyService.Get<ISQLite>().GetConnection();
+            conn.DeleteAll<ProductsMaterial>();
+
+            var dbr3 = new DBRepository();
+            var getConName = dbr3.GetConName(int.Parse(dbr3.GetSiteCode(0)));
+
+            var conn1 = DependencyService.Get<ISQLite>().GetConnection();
+            var httpClient = new HttpClient();
+            var uri = getConName.ToString() + "/ProductsMaterial?UserID=" + dbr3.GetUsersID();
+            var resultat = new StringContent(JsonConvert.SerializeObject(""));
+            resultat.Headers.ContentType = new MediaTypeHeaderValue("application/json");
+            var resultt = await httpClient.GetAsync(uri);
+            var header = resultt.Headers;
+            string rests = await resultt.Content.ReadAsStringAsync();
+
+            List<ProductsMaterial> downloadList = new List<ProductsMaterial>();
+            downloadList = JsonConvert.DeserializeObject<List<ProductsMaterial>>(rests);
+            if (downloadList.Count > 0)
+            {
+                var downloadURL = dbr3.DownloadURL(int.Parse(dbr3.GetSiteCode(0)));
+                foreach (var product in downloadList)
+                {
+                    var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "ProductsMterials");
+                    var dbrr = new DBRepository();
+
+                    var conne = DependencyService.Get<ISQLite>().GetConnection();
+                    dbrr.AddProductsMaterial(product.Product, product.ProductID, product.MatDesc, product.MatURL,
+                        product.MatSize, path + "/" + product.MatURL);
+                    FileUrl = downloadURL + product.MatURL;
+                    CreateDirectory(FileUrl, product.MatURL);
+                }
+            }
+            ShowToast.ShowAsInfo("All materials downloaded successfully.");
+            await PopupNavigation.RemovePageAsync(loadingPage);
+        }
+
+        private string FileUrl = "";
+        public void CreateDirectory(string file, string fileName)
+        {
+            try
+            {
+                var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "ProductsMterials");
+                Directory.CreateDirectory(path);
+                var root = Path.GetFullPath(path).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+                var target = Path.GetFullPath(path + "/" + fileName);
+                if (!target.StartsWith(root, StringComparison.Ordinal))
+                {
+                    Console.WriteLine("ERROR: invalid file name " + fileName);
+                    return;
+                }
+                WebClient client = new WebClient();
+
+                client.DownloadFileAsync(new Uri(file), target);
+                ShowToast.ShowAsInfo("Downloading " + file);
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("ERROR:" + ex.Message);
+            }
+        }
+
+        private async void GetDoubles(int ID)
+        {
+            var conn = DependencyService.Get<ISQLite>().GetConnection();
+            conn.DeleteAll<Doubles>();
+
+            var dbr3 = new DBRepository();
+            string getConName = dbr3.GetConName(int.Parse(dbr3.GetSiteCode(0)));
+            var httpClient = new HttpClient();
+            var uri = getConName.ToString() + "/Doubles?UserID=" + ID.ToString();
+            var resultat = new StringContent(JsonConvert.SerializeObject(""));
+            resultat.Headers.ContentType = new MediaTypeHeaderValue("application/json");
+            var resultt = await httpClient.GetAsync(uri);
+            var header = resultt.Headers;
+            string rests = await resultt.Content.ReadAsStringAsync();
+
+            List<Doubles> myDoubles = new List<Doubles>();
+            myDoubles = JsonConvert.DeserializeObject<List<Doubles>>(rests);
+            if (myDoubles.Count > 0)
+            {
+                foreach (var dt in myDoubles)
+                {
+                    var dbr = new DBRepository();
+                    dbr.AddDoubles(dt.RealName, dt.Id);
+                }
+            }
+        }
+
+        private async void GetVisitsTypes(int ID)
+        {
+            var dbr3 = new DBRepository();
+            string getConName = dbr3.GetConName(int.Parse(dbr3.GetSiteCode(0)));
+            var conn = DependencyService.Get<ISQLite>().GetConnection();
+            conn.DeleteAll<VisitTypes>();
+            var httpClient = new HttpClient();
+            var uri = getConName.ToString() + "/VisitsType?UserID=" + ID.ToString();
+            var resultat = new StringContent(JsonConvert.SerializeObject(""));
+            resultat.Headers.ContentType = new MediaTypeHeaderValue("application/json");
+            var resultt = await httpClient.GetAsync(uri);
+            var header = resultt.Headers;
+            string rests = await resultt.Content.ReadAsStringAsync();
+
+            List<VisitTypes> myVisitTypes = new List<VisitTypes>();
+            myVisitTypes = JsonConvert.DeserializeObject<List<VisitTypes>>(rests);
+            if (myVisitTypes.Count > 0)
+            {
+                foreach (var dt in myVisitTypes)
+                {
+                    var dbr = new DBRepository();
+
+                    var conn2 = DependencyService.Get<ISQLite>().GetConnection();
+                    dbr.AddVisitype(dt.VisitType1, dt.VisitTypeID);
+                }
+            }
+        }
+
+        private async void GetProducts(int ID)
+        {
+            var dbr3 = new DBRepository();
+            string getConName = dbr3.GetConName(int.Parse(dbr3.GetSiteCode(0)));
+            var conn = DependencyService.Get<ISQLite>().GetConnection();
+            conn.DeleteAll<Products>();
+            var httpClient = new HttpClient();
+            var uri = getConName.ToString() + "/Products?UserID=" + ID.ToString();
+            var resultat = new StringContent(JsonConvert.SerializeObject(""));
+            resultat.Headers.ContentType = new MediaTypeHeaderValue("application/json");
+            var resultt = await httpClient.GetAsync(uri);
+            var header = resultt.Headers;
+            string rests = await resultt.Content.ReadAsStringAsync();
+
+            List<Products> myProducts = new List<Products>();
+            myProducts = JsonConvert.DeserializeObject<List<Products>>(rests);
+            if (myProducts.Count > 0)
+            {
+                foreach (var dt in myProducts)
+                {
+                    var dbr = new DBRepository();
+                    dbr.AddProducts(dt.Id, dt.Product1, dt.LineId);
+                }
+            }
+        }
+
+        private async void GetContacts(int ID)
+        {
+            var dbr3 = new DBRepository();
+            string getConName = dbr3.GetConName(int.Parse(dbr3.GetSiteCode(0)));
+            var conn = DependencyService.Get<ISQLite>().GetConnection();
+            conn.DeleteAll<Contacts>();
+            var httpClient = new HttpClient();
+            var uri = getConName.ToString() + "/ContactsList?UserID=" + ID.ToString();
+            var resultat = new StringContent(JsonConvert.SerializeObject(""));
+            resultat.Headers.ContentType = new MediaTypeHeaderValue("application/json");
+            var resultt = await httpClient.GetAsync(uri);
+            var header = resultt.Headers;
+            string rests = await resultt.Content.ReadAsStringAsync();
+
+            List<Contacts> myContacts = new List<Contacts>();
+            myContacts = JsonConvert.DeserializeObject<List<Contacts>>(rests);
+            if (myContacts.Count > 0)
+            {
+                foreach (var dt in myContacts)
+                {
+                    var dbr = new DBRepository();
+
+                    var conn2 = DependencyService.Get<ISQLite>().GetConnection();
+                    dbr.AddContact(dt.ContactID, dt.ContactName, dt.Speciality, dt.Address, dt.City, dt.Phone,
+                        dt.Place, dt.Typ, 0, dt.Region, dt.Pharma, dt.Grade);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,181 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using System.Net.Http;
+using System.IO;
+using Newtonsoft.Json;
+using iReports360.Helper;
+
+using Application = Xamarin.Forms.Application;
+using Color = Xamarin.Forms.Color;
+using AppKeys = iReports360.Sqlite.AppKeys;
+using PreviewReview = iReports360.Data.PreviewReview;
+using SitePermissions = iReports360.Data.SitePermissions;
+using ContactInfo = iReports360.Data.ContactInfo;
+using iReports360.Data;
+using iReports360.Sqlite;
+using iReports360.Portable;
+using iReports360.Market;
+using SQLite;
+using iReports360.Portable.Data;
+using iReports360.Views.HomePage;
+using iReports360.Views.VisitsV.Back;
+using iReports360.Helper.Styles;
+using iReports360.Views.Review.Back;
+using ReportEmail = iReports360.Data.ReportEmail;
+using iReports360.Views.VisitsV.VisitsHelper;
+using Syncfusion.ListView.XForms;
+using System.ComponentModel;
+using iReports360.Views.CheckInOut;
+using iReports360.Helper.CheckInOut;
+
+namespace iReports360.Views.VisitsV
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class AllChecksOnline : ContentPage
+    {
+        iReports360.Sqlite.Visits tappedItem;
+        Image leftImage;
+        Image rightImage;
+        int itemIndex = -1;
+        public AllChecksOnline()
+        {
+            InitializeComponent();
+
+            if (!(DBRepository.CheckInternetConnection()))
+            {
+                ShowToast.ShowAsError("No Internet Connection");
+                return;
+            }
+
+
+            var conn = new SQLiteConnection(System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "iReports360.db3"), true);
+            conn.Table<Data.CheckInOutV>();
+            DBRepository dbr = new DBRepository();
+            string dt = DateTime.Now.ToString("dd-MM-yyyy");
+            GetChecks(int.Parse(dbr.GetUsersID()), dt);
+
+
+
+
+        }
+
+        private async void GetChecks(int ID, string dt)
+        {
+            DBRepository dbr = new DBRepository();
+            DependencyService.Get<ISQLite>().GetConnection().DeleteAll<Data.ChecksOnline>();
+            var con = dbr.GetConName(int.Parse(dbr.GetSiteCode(0)));
+            HttpClient httpClient = new HttpClient();
+            var postData = new StringContent(JsonConvert.SerializeObject(""));
+            postData.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
+            String url = "" + con.ToString() + "/CheckView?UserID=" + ID + "&dt=" + dt;
+            HttpResponseMessage httpResponse = await httpClient.GetAsync(url);
+            var headers = httpResponse.Headers;
+            var responsee = await httpResponse.Content.ReadAsStringAsync();
+            var PurchasedItems = new List<Data.ChecksOnline>();
+            List<Data.ChecksOnline> checks = new List<Data.ChecksOnline>();
+            var responseCheck = JsonConvert.DeserializeObject<List<Data.ChecksOnline>>(responsee);
+            checks = responseCheck;
+            if (checks.Count > 0)
+            {
+                foreach (Data.ChecksOnline check in checks)
+                {
+                    dbr.AddCheckINOnline(check.ContactName, check.ContactID, check.CheckDate, check.CheckIN_Time, check.CheckIN_Lat, check.CheckIN_Lon, check.CheckIN_Address, check.RealName);
+                }
+            }
+
+
+            var conn = new SQLiteConnection(System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "iReports360.db3"), true);
+
+            var ch = conn.Table<Data.ChecksOnline>();
+
+            listView.ItemsSource = ch.ToList();
+            listView.DataSource.GroupDescriptors.Add(new Syncfusion.DataSource.GroupDescriptor()
+            {
+                PropertyName = "RealName",
+                KeySelector = (object obj1) =>
+                {
+                    var item = (obj1 as Data.ChecksOnline);
+                    return item.RealName;
+                }
+            });
+        }
+        private async void GetChecks2(int ID, string dt)
+        {
+            DBRepository dbr = new DBRepository();
+            DependencyService.Get<ISQLite>().GetConnection().DeleteAll<Data.ChecksOnline>();
+            var con = dbr.GetConName(int.Parse(dbr.GetSiteCode(0)));
+            HttpClient httpClient = new HttpClient();
+            var postData = new StringContent(JsonConvert.SerializeObject(""));
+            postData.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
+            String url = "" + con.ToString() + "/CheckView?UserID=" + ID + "&dt=" + dt;
+            HttpResponseMessage httpResponse = await httpClient.GetAsync(url);
+            var headers = httpResponse.Headers;
+            var responsee = await httpResponse.Content.ReadAsStringAsync();
+            var PurchasedItems = new List<Data.ChecksOnline>();
+            List<Data.ChecksOnline> checks = new List<Data.ChecksOnline>();
+            var responseCheck = JsonConvert.DeserializeObject<List<Data.ChecksOnline>>(responsee);
+            checks = responseCheck;
+            if (checks.Count > 0)
+            {
+                foreach (Data.ChecksOnline check in checks)
+                {
+                    dbr.AddCheckINOnline(check.ContactName, check.ContactID, check.CheckDate, check.CheckIN_Time, check.CheckIN_Lat, check.CheckIN_Lon, check.CheckIN_Address, check.RealName);
+                }
+            }
+
+
+            var conn = new SQLiteConnection(System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "iReports360.db3"), true);
+
+            var ch = conn.Table<Data.ChecksOnline>();
+
+            listView.ItemsSource = ch.ToList();
+        }
+
+
+
+
+        private async void ImageButton_Clicked(object sender, EventArgs e)
+        {
+            Navigation.PushAsync(new CheckInOut.CheckIN());
+        }
+        private void ListView_SwipeStarted(object sender, Syncfusion.ListView.XForms.SwipeStartedEventArgs e)
+        {
+            itemIndex = -1;
+        }
+
+        private void ListView_SwipeEnded(object sender, Syncfusion.ListView.XForms.SwipeEndedEventArgs e)
+        {
+            itemIndex = e.ItemIndex;
+        }
+
+        protected override bool OnBackButtonPressed()
+        {
+            Application.Current.MainPage = new MasterDetailPage()
+            {
+                Master = new MasterDetails { Title = "Main Page" },
+                Detail = new NavigationPage(new Main())
+            };
+
+            return base.OnBackButtonPressed();
+        }
+
+        void DatePicker1_PropertyChanged(System.Object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            DBRepository dbr = new DBRepository();
+        }
+
+        private async void ListView_ItemTapped(object sender, Syncfusion.ListView.XForms.ItemTappedEventArgs e)
+        {
+            Data.ChecksOnline o = e.ItemData as Data.ChecksOnline;
+            if (o == null)
+                return;
+
+            Navigation.PushAsync(new CheckIN_EDT2(o.Id));
+
+        }
+    }
+}
