@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using Syncfusion.XForms;
 using Newtonsoft.Json;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -58,7 +57,7 @@ namespace iReports360.Views.Login
                 var content = new StringContent(JsonConvert.SerializeObject(""));
 
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
-                HttpResponseMessage response = await client.GetAsync("http://sites-host.example/api/sites");
+                HttpResponseMessage response = await client.GetAsync(App.SitesAddress);
                 var heade = response.Headers;
 
 

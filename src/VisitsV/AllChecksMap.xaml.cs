@@ -7,6 +7,7 @@ using iReports360.Sqlite;
 using Syncfusion.XForms.Buttons;
 using Xamarin.Forms;
 using Xamarin.Forms.GoogleMaps;
+using Xamarin.Forms.Xaml;
 using Position = Xamarin.Forms.GoogleMaps.Position;
 using iReports360.Portable;
 using SQLite;
@@ -42,7 +43,7 @@ namespace iReports360.Views.VisitsV
         
 
             var Dbfilearc = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "iReports360.db3");
-            var conn = new SQLiteConnection(Dbfilearc, storeDateTimeAsTicks: true, null);
+            var conn = new SQLiteConnection(Dbfilearc, storeDateTimeAsTicks: true);
 
             var a1 =  conn.Table<CheckInOutV>();
 
@@ -95,7 +96,7 @@ namespace iReports360.Views.VisitsV
 
 
             var Dbfilearc = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "iReports360.db3");
-            var conn = new SQLiteConnection(Dbfilearc, storeDateTimeAsTicks: true, null);
+            var conn = new SQLiteConnection(Dbfilearc, storeDateTimeAsTicks: true);
             var a1 = conn.Table<ChecksOnline>();
 
             double la = 0;

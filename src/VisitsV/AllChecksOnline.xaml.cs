@@ -11,26 +11,15 @@ using iReports360.Helper;
 
 using Application = Xamarin.Forms.Application;
 using Color = Xamarin.Forms.Color;
-using AppKeys = iReports360.Sqlite.AppKeys;
-using PreviewReview = iReports360.Data.PreviewReview;
-using SitePermissions = iReports360.Data.SitePermissions;
-using ContactInfo = iReports360.Data.ContactInfo;
 using iReports360.Data;
 using iReports360.Sqlite;
 using iReports360.Portable;
-using iReports360.Market;
 using SQLite;
 using iReports360.Portable.Data;
 using iReports360.Views.HomePage;
-using iReports360.Views.VisitsV.Back;
-using iReports360.Helper.Styles;
-using iReports360.Views.Review.Back;
-using ReportEmail = iReports360.Data.ReportEmail;
-using iReports360.Views.VisitsV.VisitsHelper;
 using Syncfusion.ListView.XForms;
 using System.ComponentModel;
 using iReports360.Views.CheckInOut;
-using iReports360.Helper.CheckInOut;
 
 namespace iReports360.Views.VisitsV
 {

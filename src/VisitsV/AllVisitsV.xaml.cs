@@ -10,12 +10,10 @@ using System.IO;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using iReports360.Helper;
-using iReports360.Model;
 using iReports360.Portable.Loading;
 using iReports360.Portable.Data;
 using iReports360.Sqlite;
 
-using iReports360.Portable.Load;
 using iReports360.Portable;
 
 namespace iReports360.Views.VisitsV

@@ -7,7 +7,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
-using iReports360.VM;
 using SQLite;
 using System.Collections.Generic;
 namespace iReports360.Views.VisitsV

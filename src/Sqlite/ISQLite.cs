@@ -1,0 +1,9 @@
+using SQLite;
+
+namespace iReports360.Sqlite
+{
+    public interface ISQLite
+    {
+        SQLiteConnection GetConnection();
+    }
+}

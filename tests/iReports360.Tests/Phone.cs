@@ -1,0 +1,71 @@
+using System;
+using System.IO;
+using System.Linq;
+using Headless;
+using iReports360.Server;
+using SQLite;
+using Syncfusion.ListView.XForms;
+using Syncfusion.XForms.Buttons;
+using Xamarin.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace iReports360.Tests
+{
+    // Each test: a fresh phone (its own HOME and documents folder) and a fresh company server on 127.0.0.1.
+    public abstract class PhoneTest : IDisposable
+    {
+        protected readonly CompanyServer Server = CompanyServer.Start("http://127.0.0.1:0");
+        protected readonly string Documents;
+
+        protected PhoneTest()
+        {
+            Environment.SetEnvironmentVariable("HOME", Path.Combine(Path.GetTempPath(), "ireports-" + Guid.NewGuid().ToString("N")));
+            Documents = Phone.Prepare();
+            App.SitesAddress = Server.Address + "/api/sites";
+        }
+
+        protected SQLiteConnection Db => new SQLiteConnection(Path.Combine(Documents, "iReports360.db3"));
+
+        protected Agent Sara => Server.Store.Agents.First(a => a.Login == "sara");
+
+        protected static T Find<T>(Func<T, bool> predicate = null)
+        {
+            return Phone.Find(Phone.Shown, predicate);
+        }
+
+        protected static void Type(string text, int index = 0)
+        {
+            Phone.FindAll<Entry>(Phone.Shown).ElementAt(index).Text = text;
+        }
+
+        protected static void Click(Func<SfButton, bool> predicate = null)
+        {
+            Phone.Run(() => Find(predicate).SendClicked());
+        }
+
+        // Starts the app and logs in on LoginPage as a user would.
+        protected void LogIn(string user = "sara", string password = "sara123", string siteCode = "1001")
+        {
+            Phone.Run(() => new App());
+            Type(user, 0);
+            Type(password, 1);
+            Type(siteCode, 2);
+            Click();
+        }
+
+        protected static void Menu(string parameter)
+        {
+            var menu = ((MasterDetailPage)Application.Current.MainPage).Master;
+            Phone.Tap(Phone.Find<iReports360.Views.HomePage.NavigationItem>(menu, item => (string)item.CommandParameter == parameter));
+        }
+
+        protected static SfListView List => Find<SfListView>();
+
+        public void Dispose()
+        {
+            Server.Dispose();
+        }
+    }
+}
