@@ -58,6 +58,13 @@ namespace iReports360.Views.HomePage
                     navigationPage.PushAsync(new AllChecksV());
                     break;
                 }
+                case "5":
+                {
+                    var visitsList = new AllVisitsV();
+                    navigationPage.PushAsync(visitsList);
+                    visitsList.Sync_imgClick();
+                    break;
+                }
                 case "6":
                 {
                     RefreshLists();

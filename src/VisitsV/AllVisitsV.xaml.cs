@@ -37,7 +37,7 @@ namespace iReports360.Views.VisitsV
             syncTap.Tapped += (s, e) => { Sync_imgClick(); };
             Sync_img.GestureRecognizers.Add(syncTap);
         }
-        private async void Sync_imgClick()
+        internal async void Sync_imgClick()
         {
             LoadingG loadingPage = new LoadingG();
             try
@@ -68,7 +68,7 @@ namespace iReports360.Views.VisitsV
                         Visits Cuser = db.Get<Visits>(item.Id);
                         db.Delete(Cuser);
 
-                        var resProducts = db.Table<VisitsProducts>();
+                        var resProducts = db.Table<VisitsProducts>().Where(p => p.VisitId == item.Id);
                         foreach (var data in resProducts)
                         {
 
@@ -117,12 +117,12 @@ namespace iReports360.Views.VisitsV
             SQLiteConnection db;
             string _dbPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "iReports360.db3");
             db = new SQLiteConnection(_dbPath);
+            listView.SelectedItem = viewModel.InboxInfo[itemIndex];
             if (itemIndex >= 0)
             {
                 viewModel.InboxInfo.RemoveAt(itemIndex);
             }
             DBRepository dbr = new DBRepository();
-            listView.SelectedItem = viewModel.InboxInfo[itemIndex];
             dbr.GetVisitIDX(itemIndex);
             ShowToast.ShowAsInfo("Visit Deleted Successfully");
             listView.ResetSwipe();

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Headless;
 using iReports360.Server;
 using SQLite;
@@ -62,6 +63,23 @@ namespace iReports360.Tests
         }
 
         protected static SfListView List => Find<SfListView>();
+
+        // A named element of the page shown (its x:Name), as a UI test finds it by its automation id.
+        protected static T Named<T>(string name)
+        {
+            return (T)Phone.Shown.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Phone.Shown);
+        }
+
+        protected static void Focus(string entryName)
+        {
+            Phone.Run(() => Named<VisualElement>(entryName).Focus());
+        }
+
+        // Taps the first row of the list shown that matches.
+        protected static void Pick<T>(Func<T, bool> predicate)
+        {
+            Phone.TapItem(List, List.DataSource.DisplayItems.OfType<T>().First(predicate));
+        }
 
         public void Dispose()
         {
