@@ -93,7 +93,7 @@ public class Store
     // The seed's check-ins give a time of day: they are dated the day the server starts, and named after their agent.
     public static Store Load(string path)
     {
-        var store = JsonSerializer.Deserialize<Store>(File.ReadAllText(path), new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
+        var store = JsonSerializer.Deserialize<Store>(File.ReadAllText(path), new JsonSerializerOptions { PropertyNameCaseInsensitive = true, ReadCommentHandling = JsonCommentHandling.Skip });
         foreach (var check in store.CheckIns)
         {
             check.CheckDate = DateTime.Today;

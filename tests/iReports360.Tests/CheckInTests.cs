@@ -58,16 +58,23 @@ namespace iReports360.Tests
         }
 
         [Fact]
-        public void Check_In_without_a_contact_is_refused()
+        public void Check_In_refuses_an_empty_contact_and_keeps_one_made_offline()
         {
             LogIn();
             Menu("4");
             Phone.Run(() => Find<ImageButton>().SendClicked());
 
             Click(b => b.Text == "Check In");
-
             Assert.Contains("Contact is required ", Phone.Toasts);
             Assert.Empty(Db.Table<CheckInOutV>().ToList());
+
+            Focus("ContactNameEntry");
+            Pick<Contacts>(c => c.ContactID == 501);
+            Phone.Location = new Location(30.0444, 31.2357);
+            Phone.NetworkUp = false;
+            Click(b => b.Text == "Check In");
+            Assert.Contains("No Internet Connection", Phone.Toasts);
+            Assert.Equal(501, Db.Table<CheckInOutV>().Single().ContactID);
             Assert.Equal(2, Server.Store.CheckIns.Count);
         }
 
