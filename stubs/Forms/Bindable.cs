@@ -13,8 +13,7 @@ namespace Xamarin.Forms
     {
         Default,
         TwoWay,
-        OneWay,
-        OneWayToSource
+        OneWay
     }
 
     public delegate void BindingPropertyChangedDelegate(BindableObject bindable, object oldValue, object newValue);
@@ -184,14 +183,7 @@ namespace Xamarin.Forms
             {
                 observed.PropertyChanged += SourceChanged;
             }
-            if (Mode != BindingMode.OneWayToSource)
-            {
-                UpdateTarget();
-            }
-            else
-            {
-                TargetChanged();
-            }
+            UpdateTarget();
         }
 
         public void Detach()
@@ -205,7 +197,7 @@ namespace Xamarin.Forms
 
         void SourceChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == binding.Path && Mode != BindingMode.OneWayToSource)
+            if (e.PropertyName == binding.Path)
             {
                 UpdateTarget();
             }
@@ -231,7 +223,7 @@ namespace Xamarin.Forms
 
         public void TargetChanged()
         {
-            if (updating || source == null || !sourceProperty.CanWrite || (Mode != BindingMode.TwoWay && Mode != BindingMode.OneWayToSource))
+            if (updating || source == null || !sourceProperty.CanWrite || Mode != BindingMode.TwoWay)
             {
                 return;
             }
