@@ -14,7 +14,7 @@ namespace iReports360.Views.Documents
         {
             InitializeComponent();
             var path = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "ProductsMterials"), "dd.pdf");
-            FileStream fileStream = new FileStream(path, FileMode.Open, FileAccess.Read);
+            Stream fileStream = new MemoryStream(File.ReadAllBytes(path));
             Assembly assembly = typeof(App).GetTypeInfo().Assembly;
             Stream inputStream = assembly.GetManifestResourceStream(path);
             pdfViewerControl.LoadDocument(fileStream);

@@ -26,6 +26,7 @@ namespace iReports360.Views.Documents
             var contactDB = new SQLite.SQLiteConnection(System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "iReports360.db3"), storeDateTimeAsTicks: true);
 
             var pt = contactDB.Table<ProductsMaterial>().OrderBy(a => a.Id).ToList();
+            contactDB.Close();
 
             listView.ItemsSource = pt.ToList();
         }
@@ -62,8 +63,8 @@ namespace iReports360.Views.Documents
             if (searchBar == null || searchBar.Text == null)
                 return true;
 
-            var contact = obj as Contacts;
-            if (contact.ContactName.ToLower().Contains(searchBar.Text.ToLower()) || contact.ContactName.ToString().ToLower().Contains(searchBar.Text.ToLower()))
+            var contact = obj as ProductsMaterial;
+            if (contact.Product.ToLower().Contains(searchBar.Text.ToLower()) || contact.Product.ToString().ToLower().Contains(searchBar.Text.ToLower()))
             {
                 return true;
             }
