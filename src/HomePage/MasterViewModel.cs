@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Threading.Tasks;
 using System.Windows.Input;
 using iReports360.Data;
 using iReports360.Portable;
@@ -114,22 +115,28 @@ namespace iReports360.Views.HomePage
         {
             var loadingPage = new LoadingG();
             PopupNavigation.PushAsync(loadingPage);
+            try
+            {
+                var dbr = new DBRepository();
+                var conn = DependencyService.Get<ISQLite>().GetConnection();
 
-            var dbr = new DBRepository();
-            var conn = DependencyService.Get<ISQLite>().GetConnection();
+                conn.DeleteAll<Doubles>();
+                conn.DeleteAll<VisitTypes>();
+                conn.DeleteAll<Contacts>();
+                conn.DeleteAll<Products>();
 
-            conn.DeleteAll<Doubles>();
-            conn.DeleteAll<VisitTypes>();
-            conn.DeleteAll<Contacts>();
-            conn.DeleteAll<Products>();
+                var dbr3 = new DBRepository();
+                await GetDoubles(int.Parse(dbr3.GetUsersID()));
+                await GetVisitsTypes(int.Parse(dbr3.GetUsersID()));
+                await GetContacts(int.Parse(dbr3.GetUsersID()));
+                await GetProducts(int.Parse(dbr3.GetUsersID()));
 
-            var dbr3 = new DBRepository();
-            GetDoubles(int.Parse(dbr3.GetUsersID()));
-            GetVisitsTypes(int.Parse(dbr3.GetUsersID()));
-            GetContacts(int.Parse(dbr3.GetUsersID()));
-            GetProducts(int.Parse(dbr3.GetUsersID()));
-
-            ShowToast.ShowAsInfo("Data refreshed successfully.");
+                ShowToast.ShowAsInfo("Data refreshed successfully.");
+            }
+            catch (Exception)
+            {
+                ShowToast.ShowAsError("Something Wrong please try again");
+            }
             await PopupNavigation.RemovePageAsync(loadingPage);
         }
 
@@ -137,45 +144,52 @@ namespace iReports360.Views.HomePage
         {
             var loadingPage = new LoadingG();
             PopupNavigation.PushAsync(loadingPage);
-
-            var conn = DependencyService.Get<ISQLite>().GetConnection();
-            conn.DeleteAll<ProductsMaterial>();
-
-            var dbr3 = new DBRepository();
-            var getConName = dbr3.GetConName(int.Parse(dbr3.GetSiteCode(0)));
-
-            var conn1 = DependencyService.Get<ISQLite>().GetConnection();
-            var httpClient = new HttpClient();
-            var uri = getConName.ToString() + "/ProductsMaterial?UserID=" + dbr3.GetUsersID();
-            var resultat = new StringContent(JsonConvert.SerializeObject(""));
-            resultat.Headers.ContentType = new MediaTypeHeaderValue("application/json");
-            var resultt = await httpClient.GetAsync(uri);
-            var header = resultt.Headers;
-            string rests = await resultt.Content.ReadAsStringAsync();
-
-            List<ProductsMaterial> downloadList = new List<ProductsMaterial>();
-            downloadList = JsonConvert.DeserializeObject<List<ProductsMaterial>>(rests);
-            if (downloadList.Count > 0)
+            try
             {
-                var downloadURL = dbr3.DownloadURL(int.Parse(dbr3.GetSiteCode(0)));
-                foreach (var product in downloadList)
-                {
-                    var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "ProductsMterials");
-                    var dbrr = new DBRepository();
+                var conn = DependencyService.Get<ISQLite>().GetConnection();
+                conn.DeleteAll<ProductsMaterial>();
 
-                    var conne = DependencyService.Get<ISQLite>().GetConnection();
-                    dbrr.AddProductsMaterial(product.Product, product.ProductID, product.MatDesc, product.MatURL,
-                        product.MatSize, path + "/" + product.MatURL);
-                    FileUrl = downloadURL + product.MatURL;
-                    CreateDirectory(FileUrl, product.MatURL);
+                var dbr3 = new DBRepository();
+                var getConName = dbr3.GetConName(int.Parse(dbr3.GetSiteCode(0)));
+
+                var conn1 = DependencyService.Get<ISQLite>().GetConnection();
+                var httpClient = new HttpClient();
+                var uri = getConName.ToString() + "/ProductsMaterial?UserID=" + dbr3.GetUsersID();
+                var resultat = new StringContent(JsonConvert.SerializeObject(""));
+                resultat.Headers.ContentType = new MediaTypeHeaderValue("application/json");
+                var resultt = await httpClient.GetAsync(uri);
+                resultt.EnsureSuccessStatusCode();
+                var header = resultt.Headers;
+                string rests = await resultt.Content.ReadAsStringAsync();
+
+                List<ProductsMaterial> downloadList = new List<ProductsMaterial>();
+                downloadList = JsonConvert.DeserializeObject<List<ProductsMaterial>>(rests) ?? new List<ProductsMaterial>();
+                if (downloadList.Count > 0)
+                {
+                    var downloadURL = dbr3.DownloadURL(int.Parse(dbr3.GetSiteCode(0)));
+                    foreach (var product in downloadList)
+                    {
+                        var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "ProductsMterials");
+                        var dbrr = new DBRepository();
+
+                        var conne = DependencyService.Get<ISQLite>().GetConnection();
+                        dbrr.AddProductsMaterial(product.Product, product.ProductID, product.MatDesc, product.MatURL,
+                            product.MatSize, path + "/" + product.MatURL);
+                        FileUrl = downloadURL + product.MatURL;
+                        await CreateDirectory(FileUrl, product.MatURL);
+                    }
                 }
+                ShowToast.ShowAsInfo("All materials downloaded successfully.");
             }
-            ShowToast.ShowAsInfo("All materials downloaded successfully.");
+            catch (Exception)
+            {
+                ShowToast.ShowAsError("Something Wrong please try again");
+            }
             await PopupNavigation.RemovePageAsync(loadingPage);
         }
 
         private string FileUrl = "";
-        public void CreateDirectory(string file, string fileName)
+        public async Task CreateDirectory(string file, string fileName)
         {
             try
             {
@@ -190,16 +204,17 @@ namespace iReports360.Views.HomePage
                 }
                 WebClient client = new WebClient();
 
-                client.DownloadFileAsync(new Uri(file), target);
                 ShowToast.ShowAsInfo("Downloading " + file);
+                await client.DownloadFileTaskAsync(new Uri(file), target);
             }
             catch (Exception ex)
             {
                 Console.WriteLine("ERROR:" + ex.Message);
+                throw;
             }
         }
 
-        private async void GetDoubles(int ID)
+        private async Task GetDoubles(int ID)
         {
             var conn = DependencyService.Get<ISQLite>().GetConnection();
             conn.DeleteAll<Doubles>();
@@ -211,11 +226,12 @@ namespace iReports360.Views.HomePage
             var resultat = new StringContent(JsonConvert.SerializeObject(""));
             resultat.Headers.ContentType = new MediaTypeHeaderValue("application/json");
             var resultt = await httpClient.GetAsync(uri);
+            resultt.EnsureSuccessStatusCode();
             var header = resultt.Headers;
             string rests = await resultt.Content.ReadAsStringAsync();
 
             List<Doubles> myDoubles = new List<Doubles>();
-            myDoubles = JsonConvert.DeserializeObject<List<Doubles>>(rests);
+            myDoubles = JsonConvert.DeserializeObject<List<Doubles>>(rests) ?? new List<Doubles>();
             if (myDoubles.Count > 0)
             {
                 foreach (var dt in myDoubles)
@@ -226,7 +242,7 @@ namespace iReports360.Views.HomePage
             }
         }
 
-        private async void GetVisitsTypes(int ID)
+        private async Task GetVisitsTypes(int ID)
         {
             var dbr3 = new DBRepository();
             string getConName = dbr3.GetConName(int.Parse(dbr3.GetSiteCode(0)));
@@ -237,11 +253,12 @@ namespace iReports360.Views.HomePage
             var resultat = new StringContent(JsonConvert.SerializeObject(""));
             resultat.Headers.ContentType = new MediaTypeHeaderValue("application/json");
             var resultt = await httpClient.GetAsync(uri);
+            resultt.EnsureSuccessStatusCode();
             var header = resultt.Headers;
             string rests = await resultt.Content.ReadAsStringAsync();
 
             List<VisitTypes> myVisitTypes = new List<VisitTypes>();
-            myVisitTypes = JsonConvert.DeserializeObject<List<VisitTypes>>(rests);
+            myVisitTypes = JsonConvert.DeserializeObject<List<VisitTypes>>(rests) ?? new List<VisitTypes>();
             if (myVisitTypes.Count > 0)
             {
                 foreach (var dt in myVisitTypes)
@@ -254,7 +271,7 @@ namespace iReports360.Views.HomePage
             }
         }
 
-        private async void GetProducts(int ID)
+        private async Task GetProducts(int ID)
         {
             var dbr3 = new DBRepository();
             string getConName = dbr3.GetConName(int.Parse(dbr3.GetSiteCode(0)));
@@ -265,11 +282,12 @@ namespace iReports360.Views.HomePage
             var resultat = new StringContent(JsonConvert.SerializeObject(""));
             resultat.Headers.ContentType = new MediaTypeHeaderValue("application/json");
             var resultt = await httpClient.GetAsync(uri);
+            resultt.EnsureSuccessStatusCode();
             var header = resultt.Headers;
             string rests = await resultt.Content.ReadAsStringAsync();
 
             List<Products> myProducts = new List<Products>();
-            myProducts = JsonConvert.DeserializeObject<List<Products>>(rests);
+            myProducts = JsonConvert.DeserializeObject<List<Products>>(rests) ?? new List<Products>();
             if (myProducts.Count > 0)
             {
                 foreach (var dt in myProducts)
@@ -280,7 +298,7 @@ namespace iReports360.Views.HomePage
             }
         }
 
-        private async void GetContacts(int ID)
+        private async Task GetContacts(int ID)
         {
             var dbr3 = new DBRepository();
             string getConName = dbr3.GetConName(int.Parse(dbr3.GetSiteCode(0)));
@@ -291,11 +309,12 @@ namespace iReports360.Views.HomePage
             var resultat = new StringContent(JsonConvert.SerializeObject(""));
             resultat.Headers.ContentType = new MediaTypeHeaderValue("application/json");
             var resultt = await httpClient.GetAsync(uri);
+            resultt.EnsureSuccessStatusCode();
             var header = resultt.Headers;
             string rests = await resultt.Content.ReadAsStringAsync();
 
             List<Contacts> myContacts = new List<Contacts>();
-            myContacts = JsonConvert.DeserializeObject<List<Contacts>>(rests);
+            myContacts = JsonConvert.DeserializeObject<List<Contacts>>(rests) ?? new List<Contacts>();
             if (myContacts.Count > 0)
             {
                 foreach (var dt in myContacts)

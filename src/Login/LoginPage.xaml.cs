@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -76,7 +77,7 @@ namespace iReports360.Views.Login
             }
             catch (Exception)
             {
-                
+                ShowToast.ShowAsError("Something Wrong please try again");
             }
         }
 
@@ -127,10 +128,10 @@ namespace iReports360.Views.Login
                         db.DeleteAll<UsersM>();
                         DBCreateObj.InsertUser(agent.password, agent.Login, agent.id, type, int.Parse(KeyEntry.Text), Company.ToString());
                         var ids = DBCreateObj.GetUsersID();
-                        GetDoubles(int.Parse(ids.ToString()));
-                        GetVisitsTypes(int.Parse(ids.ToString()));
-                        GetContacts(int.Parse(ids.ToString()));
-                        GetProducts(int.Parse(ids.ToString()));
+                        await GetDoubles(int.Parse(ids.ToString()));
+                        await GetVisitsTypes(int.Parse(ids.ToString()));
+                        await GetContacts(int.Parse(ids.ToString()));
+                        await GetProducts(int.Parse(ids.ToString()));
 
                         ShowToast.ShowAsInfo("Account created successfully.");
 
@@ -161,7 +162,7 @@ namespace iReports360.Views.Login
 
             }
         }
-        private async void GetDoubles(int ID)
+        private async Task GetDoubles(int ID)
         {
             var db = DependencyService.Get<ISQLite>().GetConnection();
             db.DeleteAll<Doubles>();
@@ -178,13 +179,14 @@ namespace iReports360.Views.Login
 
             var url = conname.ToString() + "/Doubles?UserID=" + ID;
             HttpResponseMessage response = await client.GetAsync(url);
+            response.EnsureSuccessStatusCode();
             var heade = response.Headers;
 
 
             var responseJsonString = await response.Content.ReadAsStringAsync();
 
             List<Doubles> cn = new List<Doubles>();
-            cn = JsonConvert.DeserializeObject<List<Doubles>>(responseJsonString);
+            cn = JsonConvert.DeserializeObject<List<Doubles>>(responseJsonString) ?? new List<Doubles>();
             if (cn.Count > 0)
             {
                 foreach (Doubles agent in cn)
@@ -195,7 +197,7 @@ namespace iReports360.Views.Login
                 }
             }
         }
-        private async void GetVisitsTypes(int ID)
+        private async Task GetVisitsTypes(int ID)
         {
             DBRepository update = new DBRepository();
             var conname = update.GetConName(int.Parse(KeyEntry.Text));
@@ -211,13 +213,14 @@ namespace iReports360.Views.Login
 
             var url = conname.ToString() + "/VisitsType?UserID=" + ID;
             HttpResponseMessage response = await client.GetAsync(url);
+            response.EnsureSuccessStatusCode();
             var heade = response.Headers;
 
 
             var responseJsonString = await response.Content.ReadAsStringAsync();
 
             List<VisitTypes> cn = new List<VisitTypes>();
-            cn = JsonConvert.DeserializeObject<List<VisitTypes>>(responseJsonString);
+            cn = JsonConvert.DeserializeObject<List<VisitTypes>>(responseJsonString) ?? new List<VisitTypes>();
             if (cn.Count > 0)
             {
                 foreach (VisitTypes agent in cn)
@@ -229,7 +232,7 @@ namespace iReports360.Views.Login
                 }
             }
         }
-        private async void GetProducts(int ID)
+        private async Task GetProducts(int ID)
         {
             DBRepository update = new DBRepository();
             var conname = update.GetConName(int.Parse(KeyEntry.Text));
@@ -248,13 +251,14 @@ namespace iReports360.Views.Login
 
             var url = conname.ToString() + "/Products?UserID=" + ID;
             HttpResponseMessage response = await client.GetAsync(url);
+            response.EnsureSuccessStatusCode();
             var heade = response.Headers;
 
 
             var responseJsonString = await response.Content.ReadAsStringAsync();
 
             List<Products> cn = new List<Products>();
-            cn = JsonConvert.DeserializeObject<List<Products>>(responseJsonString);
+            cn = JsonConvert.DeserializeObject<List<Products>>(responseJsonString) ?? new List<Products>();
             if (cn.Count > 0)
             {
                 foreach (Products agent in cn)
@@ -265,7 +269,7 @@ namespace iReports360.Views.Login
                 }
             }
         }
-        private async void GetContacts(int ID)
+        private async Task GetContacts(int ID)
         {
             DBRepository update = new DBRepository();
             var conname = update.GetConName(int.Parse(KeyEntry.Text));
@@ -284,13 +288,14 @@ namespace iReports360.Views.Login
 
             var url = conname.ToString() + "/ContactsList?UserID=" + ID;
             HttpResponseMessage response = await client.GetAsync(url);
+            response.EnsureSuccessStatusCode();
             var heade = response.Headers;
 
 
             var responseJsonString = await response.Content.ReadAsStringAsync();
 
             List<Contacts> cn = new List<Contacts>();
-            cn = JsonConvert.DeserializeObject<List<Contacts>>(responseJsonString);
+            cn = JsonConvert.DeserializeObject<List<Contacts>>(responseJsonString) ?? new List<Contacts>();
             if (cn.Count > 0)
             {
                 foreach (Contacts agent in cn)

@@ -42,6 +42,19 @@ namespace iReports360.Tests
         }
 
         [Fact]
+        public void Download_Brochures_waits_for_the_downloads_and_reports_one_that_fails()
+        {
+            LogIn();
+            Sara.Brochures.Insert(1, new Server.Brochure { Product = "Amoxal 500mg", ProductID = 703, MatURL = "amoxal.pdf" });
+
+            Menu("8");
+
+            Assert.True(File.Exists(Path.Combine(Materials, "cardiolin.pdf")));
+            Assert.Contains("Something Wrong please try again", Phone.Toasts);
+            Assert.DoesNotContain("All materials downloaded successfully.", Phone.Toasts);
+        }
+
+        [Fact]
         public void Products_Brochures_lists_the_downloaded_files_and_opens_the_tapped_one()
         {
             LogIn();

@@ -1,5 +1,6 @@
 using System.Linq;
 using Headless;
+using Rg.Plugins.Popup.Services;
 using iReports360.Data;
 using iReports360.Portable.Model;
 using iReports360.Sqlite;
@@ -27,6 +28,20 @@ namespace iReports360.Tests
             Assert.Empty(db.Table<Doubles>().ToList());
             Assert.Equal(Sara.VisitTypes.Select(v => v.VisitTypeID), db.Table<VisitTypes>().ToList().Select(v => v.VisitTypeID));
             Assert.Contains("Data refreshed successfully.", Phone.Toasts);
+        }
+
+        [Fact]
+        public void Refresh_List_and_Download_Brochures_say_so_when_the_server_answers_an_error()
+        {
+            LogIn();
+            SiteApiGone();
+
+            Menu("6");
+            Menu("8");
+
+            Assert.Equal(new[] { "Something Wrong please try again", "Something Wrong please try again" }, Phone.Toasts.Skip(Phone.Toasts.Count - 2));
+            Assert.DoesNotContain("Data refreshed successfully.", Phone.Toasts);
+            Assert.Empty(PopupNavigation.Instance.PopupStack);
         }
 
         [Fact]

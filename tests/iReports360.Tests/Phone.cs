@@ -29,6 +29,12 @@ namespace iReports360.Tests
 
         protected SQLiteConnection Db => new SQLiteConnection(Path.Combine(Documents, "iReports360.db3"));
 
+        // The stored site's API moves away: every call to it answers 404 Not Found with an empty body.
+        protected void SiteApiGone()
+        {
+            Db.Execute("update SiteInfoV set SiteCon = ?", Server.Address + "/gone");
+        }
+
         protected Agent Sara => Server.Store.Agents.First(a => a.Login == "sara");
 
         protected static T Find<T>(Func<T, bool> predicate = null)

@@ -53,6 +53,18 @@ namespace iReports360.Tests
             Assert.Equal(Sara.Products.Select(p => p.Product1), db.Table<Products>().OrderBy(p => p.Id).ToList().Select(p => p.Product1));
         }
 
+        [Fact]
+        public void Log_in_takes_a_list_the_server_answers_with_null_as_empty_and_loads_the_others_before_the_menu()
+        {
+            Sara.Doubles = null;
+
+            LogIn();
+
+            Assert.IsType<Main>(Phone.Shown);
+            Assert.Empty(Db.Table<Doubles>().ToList());
+            Assert.Equal(Sara.Products.Count, Db.Table<Products>().Count());
+        }
+
         [Theory]
         [InlineData("sara", "wrong", "1001")]
         [InlineData("sara", "sara123", "")]
