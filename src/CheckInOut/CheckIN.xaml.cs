@@ -57,7 +57,7 @@ namespace iReports360.Views.CheckInOut
                 if (DBRepository.CheckInternetConnection())
                 {
                     string URL = dbr.GetConName(int.Parse(dbr.GetSiteCode(0))) + "/CheckIN/AddCheckIN?AgentID=" + dbr.GetUsersID() + "&ContactID=" + check.ContactID
-                        + "&CheckIN_Time=" + Uri.EscapeDataString(check.CheckIN_Time.ToString("dd/MM/yyyy HH:mm:ss")) + "&CheckIN_Lat=" + check.CheckIN_Lat
+                        + "&CheckIN_Time=" + Uri.EscapeDataString(check.CheckIN_Time.ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture)) + "&CheckIN_Lat=" + check.CheckIN_Lat
                         + "&CheckIN_Lon=" + check.CheckIN_Lon + "&CheckIN_Address=" + Uri.EscapeDataString(check.CheckIN_Address ?? "");
                     var response = await new HttpClient().GetAsync(URL);
                     response.EnsureSuccessStatusCode();

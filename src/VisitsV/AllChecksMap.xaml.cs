@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using iReports360.Data;
 using iReports360.Portable.Data;
 using iReports360.Sqlite;
@@ -46,10 +47,11 @@ namespace iReports360.Views.VisitsV
             var conn = new SQLiteConnection(Dbfilearc, storeDateTimeAsTicks: true);
 
             var a1 =  conn.Table<CheckInOutV>();
+            conn.Close();
 
             DBRepository dbr = new DBRepository();
 
-            var dt = DateTime.Now.ToString("dd-MM-yyyy");
+            var dt = DateTime.Now.ToString("dd-MM-yyyy", CultureInfo.InvariantCulture);
 
             GetChecks(int.Parse(dbr.GetUsersID()), dt);
 
@@ -58,88 +60,97 @@ namespace iReports360.Views.VisitsV
 
         async void GetChecks(int ID, string dt)
         {
+            try
+            {
 
-            DBRepository dbr3 = new DBRepository();
-            var sqlconn = DependencyService.Get<ISQLite>().GetConnection();
+                DBRepository dbr3 = new DBRepository();
+                var sqlconn = DependencyService.Get<ISQLite>().GetConnection();
 
 
-            sqlconn.DeleteAll<ChecksOnline>();
+                sqlconn.DeleteAll<ChecksOnline>();
 
-            var Surl =  dbr3.GetConName(int.Parse(dbr3.GetSiteCode(0)));
+                var Surl =  dbr3.GetConName(int.Parse(dbr3.GetSiteCode(0)));
 
        
 
-            var client = new HttpClient();
+                var client = new HttpClient();
 
-            string url = Surl.ToString() + "/CheckView?UserID=" + ID.ToString() + "&dt=" + dt;
-            var response = await client.GetAsync(url);
+                string url = Surl.ToString() + "/CheckView?UserID=" + ID.ToString() + "&dt=" + dt;
+                var response = await client.GetAsync(url);
+                response.EnsureSuccessStatusCode();
 
-            var responseString = await response.Content.ReadAsStringAsync();
+                var responseString = await response.Content.ReadAsStringAsync();
 
 
-            List<iReports360.Data.ChecksOnline> myitems = new List<ChecksOnline>();
+                List<iReports360.Data.ChecksOnline> myitems = new List<ChecksOnline>();
 
-            myitems = JsonConvert.DeserializeObject<List<iReports360.Data.ChecksOnline>>(responseString);
+                myitems = JsonConvert.DeserializeObject<List<iReports360.Data.ChecksOnline>>(responseString) ?? new List<ChecksOnline>();
 
-            if (myitems.Count > 0)
-            {
-
-                foreach (var xxx in myitems)
+                if (myitems.Count > 0)
                 {
 
-                    dbr3.AddCheckINOnline(xxx.ContactName, xxx.ContactID, xxx.CheckDate, xxx.CheckIN_Time, xxx.CheckIN_Lat, xxx.CheckIN_Lon, xxx.CheckIN_Address, xxx.RealName);
+                    foreach (var xxx in myitems)
+                    {
 
+                        dbr3.AddCheckINOnline(xxx.ContactName, xxx.ContactID, xxx.CheckDate, xxx.CheckIN_Time, xxx.CheckIN_Lat, xxx.CheckIN_Lon, xxx.CheckIN_Address, xxx.RealName);
+
+                    }
                 }
-            }
 
 
 
 
-            var Dbfilearc = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "iReports360.db3");
-            var conn = new SQLiteConnection(Dbfilearc, storeDateTimeAsTicks: true);
-            var a1 = conn.Table<ChecksOnline>();
+                var Dbfilearc = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "iReports360.db3");
+                var conn = new SQLiteConnection(Dbfilearc, storeDateTimeAsTicks: true);
+                var a1 = conn.Table<ChecksOnline>();
+                conn.Close();
 
-            double la = 0;
-            double lo = 0;
+                double la = 0;
+                double lo = 0;
 
 
-            foreach (var xx in myitems)
-            {
+                foreach (var xx in myitems)
+                {
                 
 
-                la = Convert.ToDouble(xx.CheckIN_Lat);
-                lo = Convert.ToDouble(xx.CheckIN_Lon);
+                    la = Convert.ToDouble(xx.CheckIN_Lat, CultureInfo.InvariantCulture);
+                    lo = Convert.ToDouble(xx.CheckIN_Lon, CultureInfo.InvariantCulture);
 
-                var snipit = xx.ContactName + " ," + xx.CheckIN_Time.ToString("HH:mm:ss") + " ," + xx.CheckIN_Address;
+                    var snipit = xx.ContactName + " ," + xx.CheckIN_Time.ToString("HH:mm:ss") + " ," + xx.CheckIN_Address;
 
-                Position pos = new Position(la, lo);
-                var pin = new Pin
-                {
-                    Type = PinType.Generic,
-                    Position = pos,
-                    Label = xx.RealName,
+                    Position pos = new Position(la, lo);
+                    var pin = new Pin
+                    {
+                        Type = PinType.Generic,
+                        Position = pos,
+                        Label = xx.RealName,
 
-                    Address = snipit,
-                    Icon = BitmapDescriptorFactory.DefaultMarker(Color.DarkRed)
+                        Address = snipit,
+                        Icon = BitmapDescriptorFactory.DefaultMarker(Color.DarkRed)
 
-                };
-                map.Pins.Add(pin);
+                    };
+                    map.Pins.Add(pin);
+
+
+                }
+
+
+
+                AddMapStyle();
+
+                int degree = 11;
+                var resolution = 360f / Math.Pow(2, degree);
+
+
+                map.VerticalOptions = LayoutOptions.FillAndExpand;
+                map.MoveToRegion(new MapSpan(new Position(la, lo), resolution, resolution));
 
 
             }
-
-
-
-            AddMapStyle();
-
-            int degree = 11;
-            var resolution = 360f / Math.Pow(2, degree);
-
-
-            map.VerticalOptions = LayoutOptions.FillAndExpand;
-            map.MoveToRegion(new MapSpan(new Position(la, lo), resolution, resolution));
-
-
+            catch (Exception)
+            {
+                ShowToast.ShowAsError("Something Wrong please try again");
+            }
         }
 
 

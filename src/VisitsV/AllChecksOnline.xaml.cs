@@ -19,6 +19,7 @@ using iReports360.Portable.Data;
 using iReports360.Views.HomePage;
 using Syncfusion.ListView.XForms;
 using System.ComponentModel;
+using System.Globalization;
 using iReports360.Views.CheckInOut;
 
 namespace iReports360.Views.VisitsV
@@ -43,8 +44,9 @@ namespace iReports360.Views.VisitsV
 
             var conn = new SQLiteConnection(System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "iReports360.db3"), true);
             conn.Table<Data.CheckInOutV>();
+            conn.Close();
             DBRepository dbr = new DBRepository();
-            string dt = DateTime.Now.ToString("dd-MM-yyyy");
+            string dt = DateTime.Now.ToString("dd-MM-yyyy", CultureInfo.InvariantCulture);
             GetChecks(int.Parse(dbr.GetUsersID()), dt);
 
 
@@ -54,43 +56,52 @@ namespace iReports360.Views.VisitsV
 
         private async void GetChecks(int ID, string dt)
         {
-            DBRepository dbr = new DBRepository();
-            DependencyService.Get<ISQLite>().GetConnection().DeleteAll<Data.ChecksOnline>();
-            var con = dbr.GetConName(int.Parse(dbr.GetSiteCode(0)));
-            HttpClient httpClient = new HttpClient();
-            var postData = new StringContent(JsonConvert.SerializeObject(""));
-            postData.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
-            String url = "" + con.ToString() + "/CheckView?UserID=" + ID + "&dt=" + dt;
-            HttpResponseMessage httpResponse = await httpClient.GetAsync(url);
-            var headers = httpResponse.Headers;
-            var responsee = await httpResponse.Content.ReadAsStringAsync();
-            var PurchasedItems = new List<Data.ChecksOnline>();
-            List<Data.ChecksOnline> checks = new List<Data.ChecksOnline>();
-            var responseCheck = JsonConvert.DeserializeObject<List<Data.ChecksOnline>>(responsee);
-            checks = responseCheck;
-            if (checks.Count > 0)
+            try
             {
-                foreach (Data.ChecksOnline check in checks)
+                DBRepository dbr = new DBRepository();
+                DependencyService.Get<ISQLite>().GetConnection().DeleteAll<Data.ChecksOnline>();
+                var con = dbr.GetConName(int.Parse(dbr.GetSiteCode(0)));
+                HttpClient httpClient = new HttpClient();
+                var postData = new StringContent(JsonConvert.SerializeObject(""));
+                postData.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
+                String url = "" + con.ToString() + "/CheckView?UserID=" + ID + "&dt=" + dt;
+                HttpResponseMessage httpResponse = await httpClient.GetAsync(url);
+                httpResponse.EnsureSuccessStatusCode();
+                var headers = httpResponse.Headers;
+                var responsee = await httpResponse.Content.ReadAsStringAsync();
+                var PurchasedItems = new List<Data.ChecksOnline>();
+                List<Data.ChecksOnline> checks = new List<Data.ChecksOnline>();
+                var responseCheck = JsonConvert.DeserializeObject<List<Data.ChecksOnline>>(responsee) ?? new List<Data.ChecksOnline>();
+                checks = responseCheck;
+                if (checks.Count > 0)
                 {
-                    dbr.AddCheckINOnline(check.ContactName, check.ContactID, check.CheckDate, check.CheckIN_Time, check.CheckIN_Lat, check.CheckIN_Lon, check.CheckIN_Address, check.RealName);
+                    foreach (Data.ChecksOnline check in checks)
+                    {
+                        dbr.AddCheckINOnline(check.ContactName, check.ContactID, check.CheckDate, check.CheckIN_Time, check.CheckIN_Lat, check.CheckIN_Lon, check.CheckIN_Address, check.RealName);
+                    }
                 }
+
+
+                var conn = new SQLiteConnection(System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "iReports360.db3"), true);
+
+                var ch = conn.Table<Data.ChecksOnline>();
+
+                listView.ItemsSource = ch.ToList();
+                conn.Close();
+                listView.DataSource.GroupDescriptors.Add(new Syncfusion.DataSource.GroupDescriptor()
+                {
+                    PropertyName = "RealName",
+                    KeySelector = (object obj1) =>
+                    {
+                        var item = (obj1 as Data.ChecksOnline);
+                        return item.RealName;
+                    }
+                });
             }
-
-
-            var conn = new SQLiteConnection(System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "iReports360.db3"), true);
-
-            var ch = conn.Table<Data.ChecksOnline>();
-
-            listView.ItemsSource = ch.ToList();
-            listView.DataSource.GroupDescriptors.Add(new Syncfusion.DataSource.GroupDescriptor()
+            catch (Exception)
             {
-                PropertyName = "RealName",
-                KeySelector = (object obj1) =>
-                {
-                    var item = (obj1 as Data.ChecksOnline);
-                    return item.RealName;
-                }
-            });
+                ShowToast.ShowAsError("Something Wrong please try again");
+            }
         }
         private async void GetChecks2(int ID, string dt)
         {

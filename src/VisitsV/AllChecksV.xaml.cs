@@ -27,6 +27,7 @@ namespace iReports360.Views.VisitsV
 
             var iReports = db.Table<Data.CheckInOutV>();
             listView.ItemsSource = iReports.ToList();
+            db.Close();
 
 
             listView.DataSource.GroupDescriptors.Add(new Syncfusion.DataSource.GroupDescriptor()

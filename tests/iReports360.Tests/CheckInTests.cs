@@ -94,7 +94,7 @@ namespace iReports360.Tests
         }
 
         [Fact]
-        public void Check_In_Report_without_network_says_so()
+        public void Check_In_Report_and_Tracking_without_network_or_with_a_server_error_say_so()
         {
             LogIn();
             Phone.NetworkUp = false;
@@ -103,6 +103,14 @@ namespace iReports360.Tests
 
             Assert.Contains("No Internet Connection", Phone.Toasts);
             Assert.Empty(List.DataSource.DisplayItems);
+
+            Phone.NetworkUp = true;
+            SiteApiGone();
+            Menu("7");
+            Assert.Empty(List.DataSource.DisplayItems);
+            Menu("10");
+            Assert.Empty(Find<Map>().Pins);
+            Assert.Equal(2, Phone.Toasts.Count(t => t == "Something Wrong please try again"));
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -14,14 +15,17 @@ using Xunit;
 
 namespace iReports360.Tests
 {
-    // Each test: a fresh phone (its own HOME and documents folder) and a fresh company server on 127.0.0.1.
+    // Each test: a fresh phone (its own HOME and documents folder, set to Arabic (Saudi Arabia): the Um al-Qura
+    // calendar and the Arabic decimal separator) and a fresh company server on 127.0.0.1.
     public abstract class PhoneTest : IDisposable
     {
         protected readonly CompanyServer Server = CompanyServer.Start("http://127.0.0.1:0");
         protected readonly string Documents;
+        readonly CultureInfo culture = CultureInfo.CurrentCulture;
 
         protected PhoneTest()
         {
+            CultureInfo.CurrentCulture = new CultureInfo("ar-SA");
             Environment.SetEnvironmentVariable("HOME", Path.Combine(Path.GetTempPath(), "ireports-" + Guid.NewGuid().ToString("N")));
             Documents = Phone.Prepare();
             App.SitesAddress = Server.Address + "/api/sites";
@@ -89,6 +93,7 @@ namespace iReports360.Tests
 
         public void Dispose()
         {
+            CultureInfo.CurrentCulture = culture;
             Server.Dispose();
         }
     }
