@@ -32,6 +32,7 @@ namespace iReports360.Views.VisitsV
             CallType.ItemsSource = compAccType;
             var connection = new SQLiteConnection(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "iReports360.db3"), true);
             connection.DeleteAll<Sqlite.VisitsProductsTMP>();
+            connection.Close();
             if (Device.RuntimePlatform == "iOS")
             {
                 listView2.ForceUpdateItemSize(2);
@@ -151,6 +152,7 @@ namespace iReports360.Views.VisitsV
 
                     }
                     connection.DeleteAll<Sqlite.VisitsProductsTMP>();
+                    connection.Close();
                     Portable.ShowToast.ShowAsInfo("Visit Saved Successfully");
                     var mp = Application.Current.MainPage;
                     Navigation.PushAsync(new AllVisitsV());
@@ -197,24 +199,31 @@ namespace iReports360.Views.VisitsV
             }
             else
             {
+                try
+                {
+                    //DATA BASE 
+                    var connection = new SQLiteConnection(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "iReports360.db3"), true);
+                    Sqlite.VisitsProductsTMP Dosage = new Sqlite.VisitsProductsTMP();
+                    Dosage.ProductID = int.Parse(ProductID.Text);
+                    Dosage.Id = int.Parse(ProductID.Text);
+                    Dosage.VisitId = int.Parse(ProductID.Text);
+                    Dosage.Product = ProductEntry.Text;
+                    Dosage.Samples = int.Parse(SamplesEntry.Text);
+                    connection.Insert(Dosage);
 
-                //DATA BASE 
-                var connection = new SQLiteConnection(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "iReports360.db3"), true);
-                Sqlite.VisitsProductsTMP Dosage = new Sqlite.VisitsProductsTMP();
-                Dosage.ProductID = int.Parse(ProductID.Text);
-                Dosage.Id = int.Parse(ProductID.Text);
-                Dosage.VisitId = int.Parse(ProductID.Text);
-                Dosage.Product = ProductEntry.Text;
-                Dosage.Samples = int.Parse(SamplesEntry.Text);
-                connection.Insert(Dosage);
+                    var table = connection.Table<Sqlite.VisitsProductsTMP>().ToList();
+                    connection.Close();
+                    listView2.ItemsSource = table;
 
-                var table = connection.Table<Sqlite.VisitsProductsTMP>().ToList();
-                listView2.ItemsSource = table;
-
-                ProductEntry.Text = null;
-                SamplesEntry.Text = "0";
-                ProductID.Text = null;
-                ProductStack.HeightRequest = ProductStack.HeightRequest + 45;
+                    ProductEntry.Text = null;
+                    SamplesEntry.Text = "0";
+                    ProductID.Text = null;
+                    ProductStack.HeightRequest = ProductStack.HeightRequest + 45;
+                }
+                catch (Exception)
+                {
+                    Portable.ShowToast.ShowAsError("Product Not Added");
+                }
             }
 
         }

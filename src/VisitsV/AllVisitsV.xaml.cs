@@ -4,6 +4,7 @@ using Rg.Plugins.Popup.Services;
 using Syncfusion.ListView.XForms;
 using SQLite;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.IO;
@@ -32,6 +33,7 @@ namespace iReports360.Views.VisitsV
             string _dbPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "iReports360.db3");
             var db = new SQLiteConnection(_dbPath);
             var source = db.Table<Visits>().OrderBy(a => a.Id).ToList();
+            db.Close();
             listView.ItemsSource = source.ToList();
             var syncTap = new TapGestureRecognizer();
             syncTap.Tapped += (s, e) => { Sync_imgClick(); };
@@ -60,9 +62,10 @@ namespace iReports360.Views.VisitsV
                         HttpClient clint = new HttpClient();
                         var content2 = new StringContent(JsonConvert.SerializeObject(""));
                         content2.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
-                        string datetimetostr = item.VisitDate.ToString("dd/MM/yyyy HH:mm:ss");
+                        string datetimetostr = item.VisitDate.ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
                         string URL = APIURL.ToString() + "/Visits/AddVisit?id=" + item.Id.ToString() + "&VisitDate=" + datetimetostr + "&AgentID=" + int.Parse(dbr3.GetUsersID()).ToString() + "" + "&ContactID=" + item.ContactID.ToString() + "&Comment=" + Uri.EscapeDataString(item.Comment ?? "") + "&NextVisit=01/01/2019&VisitType=" + item.VisitType.ToString() + "&CallType=" + item.CallType.ToString() + "&DoubleID=" + item.DoubleID.ToString() + "&AMPM=" + item.AMPM;
                         var response2 = await clint.GetAsync(URL);
+                        response2.EnsureSuccessStatusCode();
                         var responseHeaders = response2.Headers;
                         string httpResponseBody = await response2.Content.ReadAsStringAsync();
                         Visits Cuser = db.Get<Visits>(item.Id);
@@ -78,6 +81,7 @@ namespace iReports360.Views.VisitsV
                             content21.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
                             string URL1 = APIURL.ToString() + "/AddProducts/AddProducts?VisitId=" + data.VisitId.ToString() + "&ProductID=" + data.ProductID.ToString() + "&Samples=" + data.Samples.ToString() + "&Flg=0 &Comment=0&Stock=0&Rosheta=0&Visibility=0";
                             var response21 = await clint1.GetAsync(URL1);
+                            response21.EnsureSuccessStatusCode();
                             var responseHeaders1 = response21.Headers;
                             string httpResponseBody1 = await response21.Content.ReadAsStringAsync();
 
@@ -88,6 +92,7 @@ namespace iReports360.Views.VisitsV
                         listView.ItemsSource = source.ToList();
                         ShowToast.ShowAsInfo("All calls synced successful");
                     }
+                    db.Close();
                 }
                 else
                 {
@@ -127,6 +132,7 @@ namespace iReports360.Views.VisitsV
             ShowToast.ShowAsInfo("Visit Deleted Successfully");
             listView.ResetSwipe();
             var source = db.Table<Visits>().OrderBy(a => a.Id).ToList();
+            db.Close();
             listView.ItemsSource = source.ToList();
 
         }

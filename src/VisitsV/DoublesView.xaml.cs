@@ -23,6 +23,7 @@ namespace iReports360.Views.VisitsV
             _dbPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "iReports360.db3");
             var db = new SQLiteConnection(_dbPath, storeDateTimeAsTicks: true);
             List<Doubles> ldata = db.Table<Doubles>().OrderBy(a => a.Id).ToList();
+            db.Close();
             listView.ItemsSource = ldata.ToList();
         }
 

@@ -9,7 +9,9 @@ namespace iReports360.Views.VisitsV
     {
         public ListViewSwipingViewModel()
         {
-            InboxInfo = new ObservableCollection<Visits>(DependencyService.Get<ISQLite>().GetConnection().Table<Visits>().OrderBy(v => v.Id));
+            var db = DependencyService.Get<ISQLite>().GetConnection();
+            InboxInfo = new ObservableCollection<Visits>(db.Table<Visits>().OrderBy(v => v.Id));
+            db.Close();
         }
 
         public ObservableCollection<Visits> InboxInfo { get; set; }

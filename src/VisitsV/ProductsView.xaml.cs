@@ -22,6 +22,7 @@ namespace iReports360.Views.VisitsV
             var filePath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "iReports360.db3");
             SQLite.SQLiteConnection db = new SQLite.SQLiteConnection(filePath);
             var data = db.Table<Sqlite.Products>().OrderBy(a=>a.Product1).ToList();
+            db.Close();
 
             listView.ItemsSource = data.ToList();
             filterText.Focus();

@@ -19,7 +19,9 @@ namespace iReports360.Views.VisitsV
         {
             InitializeComponent();
             BindingContext = new VisitsVM();
-            List<VisitTypes> details = new SQLiteConnection(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "iReports360.db3"), true).Table<VisitTypes>().OrderBy(a => a.Id).ToList();
+            var db = new SQLiteConnection(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "iReports360.db3"), true);
+            List<VisitTypes> details = db.Table<VisitTypes>().OrderBy(a => a.Id).ToList();
+            db.Close();
 
             listView.ItemsSource = details.ToList();
             filterText.Focus();

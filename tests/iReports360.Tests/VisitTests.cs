@@ -36,7 +36,7 @@ namespace iReports360.Tests
         void AddPendingVisit(int id, params int[] productIds)
         {
             var db = Db;
-            db.Insert(new Visits { Id = id, VisitDate = DateTime.Now, ContactID = 501, ContactName = "Dr. Mahmoud Salem", Comment = "Visit " + id, AMPM = "AM", CallType = 1 });
+            db.Insert(new Visits { Id = id, VisitDate = new DateTime(2026, 12, 1, 10, 30, 0), ContactID = 501, ContactName = "Dr. Mahmoud Salem", Comment = "Visit " + id, AMPM = "AM", CallType = 1 });
             foreach (var productId in productIds)
             {
                 db.Insert(new VisitsProducts { VisitId = id, ProductID = productId, Samples = 2 });
@@ -63,6 +63,9 @@ namespace iReports360.Tests
             Named<Entry>("CommentEntry").Text = "Discussed the new dosage";
             AddProduct("Cardiolin 10mg", "3");
             AddProduct("Amoxal 500mg", "5");
+            AddProduct("Gastrofix syrup", "");
+            AddProduct("Cardiolin 10mg", "4");
+            Assert.Equal(2, Phone.Toasts.Count(t => t == "Product Not Added"));
             Save();
 
             var page = Assert.IsType<AllVisitsV>(Phone.Shown);
@@ -144,7 +147,7 @@ namespace iReports360.Tests
             Phone.Tap(Named<Image>("Sync_img"));
 
             Assert.Equal(new[] { "100", "200" }, Server.Store.Visits.Select(v => v["id"]));
-            Assert.Equal("11", Server.Store.Visits[0]["AgentID"]);
+            Assert.Equal(("11", "01/12/2026 10:30:00"), (Server.Store.Visits[0]["AgentID"], Server.Store.Visits[0]["VisitDate"]));
             Assert.Equal(new[] { ("100", "701"), ("200", "702"), ("200", "703") },
                 Server.Store.VisitProducts.Select(p => (p["VisitId"], p["ProductID"])).OrderBy(p => p));
             Assert.Empty(Db.Table<Visits>().ToList());
@@ -167,6 +170,19 @@ namespace iReports360.Tests
             Assert.IsType<AllVisitsV>(Phone.Shown);
             Assert.Equal("100", Assert.Single(Server.Store.Visits)["id"]);
             Assert.Empty(Db.Table<Visits>().ToList());
+        }
+
+        [Fact]
+        public void Sync_keeps_the_visits_when_the_server_answers_an_error()
+        {
+            LogIn();
+            AddPendingVisit(100, 701);
+            SiteApiGone();
+
+            Menu("5");
+
+            Assert.Contains("Something Wrong please try again", Phone.Toasts);
+            Assert.Single(Db.Table<Visits>().ToList());
         }
 
         [Fact]
