@@ -37,10 +37,17 @@ namespace iReports360.Views.Documents
             ContactNameV.Text = tappedItem.Product;
             ContactIDV.Text = tappedItem.ProductID.ToString();
 
-            await Launcher.OpenAsync(new OpenFileRequest
+            try
             {
-                File = new ReadOnlyFile(tappedItem.FileLocation)
-            }).ConfigureAwait(true);
+                await Launcher.OpenAsync(new OpenFileRequest
+                {
+                    File = new ReadOnlyFile(tappedItem.FileLocation)
+                }).ConfigureAwait(true);
+            }
+            catch (Exception)
+            {
+                Portable.ShowToast.ShowAsError("Something Wrong please try again");
+            }
         }
 
         private void filterText_TextChanged(object sender, TextChangedEventArgs e)

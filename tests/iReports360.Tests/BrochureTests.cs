@@ -55,19 +55,23 @@ namespace iReports360.Tests
         }
 
         [Fact]
-        public void Products_Brochures_lists_the_downloaded_files_and_opens_the_tapped_one()
+        public void Products_Brochures_lists_the_downloaded_files_and_opens_the_tapped_one_or_says_it_cannot()
         {
             LogIn();
             Directory.CreateDirectory(Materials);
             var file = Path.Combine(Materials, "cardiolin.pdf");
             File.WriteAllText(file, "%PDF-1.4");
             Db.Insert(new ProductsMaterial { Product = "Cardiolin 10mg", ProductID = 701, MatURL = "cardiolin.pdf", FileLocation = file });
+            Db.Insert(new ProductsMaterial { Product = "Gastrofix syrup", ProductID = 702, MatURL = "gastrofix.pdf", FileLocation = Path.Combine(Materials, "gastrofix.pdf") });
 
             Menu("81");
 
             Assert.IsType<ProductsMaterialV>(Phone.Shown);
-            Phone.TapItem(List, Assert.Single(List.DataSource.DisplayItems));
+            Phone.TapItem(List, List.DataSource.DisplayItems[0]);
             Assert.Equal(new[] { file }, Phone.OpenedFiles);
+            Phone.TapItem(List, List.DataSource.DisplayItems[1]);
+            Assert.Equal(new[] { file }, Phone.OpenedFiles);
+            Assert.Contains("Something Wrong please try again", Phone.Toasts);
         }
 
         [Fact]
