@@ -35,7 +35,6 @@ namespace iReports360.Views.Login
         {
             try
             {
-                DBRepository.CheckInternetConnection();
                 if (!DBRepository.CheckInternetConnection())
                 {
                     ShowToast.ShowAsError("No internet connection");
@@ -45,7 +44,6 @@ namespace iReports360.Views.Login
                 DBRepository DBCreateObj = new DBRepository();
                 DBCreateObj.CreateDB();
 
-                DBRepository rep = new DBRepository();
                 DBCreateObj.CreateTable();
                 var db = DependencyService.Get<ISQLite>().GetConnection();
 
@@ -54,24 +52,17 @@ namespace iReports360.Views.Login
 
                 HttpClient client = new HttpClient();
 
-
-                var content = new StringContent(JsonConvert.SerializeObject(""));
-
-                content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
                 HttpResponseMessage response = await client.GetAsync(App.SitesAddress);
-                var heade = response.Headers;
 
 
                 var responseJsonString = await response.Content.ReadAsStringAsync();
 
-                List<SiteInfoV> cn = new List<SiteInfoV>();
-                cn = JsonConvert.DeserializeObject<List<SiteInfoV>>(responseJsonString);
-                if (cn.Count > 0)
+                List<SiteInfoV> sites = JsonConvert.DeserializeObject<List<SiteInfoV>>(responseJsonString);
+                if (sites.Count > 0)
                 {
-                    foreach (SiteInfoV Siteinfo in cn)
+                    foreach (SiteInfoV Siteinfo in sites)
                     {
-                        DBRepository DBCreateT = new DBRepository();
-                        DBCreateT.AddSites(Siteinfo.Id, Siteinfo.SiteCode, Siteinfo.SiteURL, Siteinfo.SiteCon, Siteinfo.SiteName, Siteinfo.DownloadURL);
+                        DBCreateObj.AddSites(Siteinfo.Id, Siteinfo.SiteCode, Siteinfo.SiteURL, Siteinfo.SiteCon, Siteinfo.SiteName, Siteinfo.DownloadURL);
                     }
                 }
             }
@@ -87,9 +78,9 @@ namespace iReports360.Views.Login
             try
             {
                 PopupNavigation.Instance.PushAsync(loadingPage);
-                DBRepository update = new DBRepository();
-                var conname = update.GetConName(int.Parse(KeyEntry.Text));
-                var Company = update.GetCompany(int.Parse(KeyEntry.Text));
+                DBRepository dbr = new DBRepository();
+                var conname = dbr.GetConName(int.Parse(KeyEntry.Text));
+                var Company = dbr.GetCompany(int.Parse(KeyEntry.Text));
 
 
 
@@ -104,23 +95,19 @@ namespace iReports360.Views.Login
                 var url = conname.ToString() + "/Login/post?Login=" + Uri.EscapeDataString(UsernameEntry.Text.ToString()) + "&" + "Password=" + Uri.EscapeDataString(pass ?? "");
 
                 HttpResponseMessage response = await client.PostAsync(url, content);
-                var heade = response.Headers;
 
 
                 var responseJsonString = await response.Content.ReadAsStringAsync();
 
-                List<Agents> cn = new List<Agents>();
-                cn = JsonConvert.DeserializeObject<List<Agents>>(responseJsonString);
-                var type = 0;
-                type = 1;
-                if (cn.Count > 0)
+                List<Agents> agents = JsonConvert.DeserializeObject<List<Agents>>(responseJsonString);
+                var type = 1;
+                if (agents.Count > 0)
                 {
-                    foreach (Agents agent in cn)
+                    foreach (Agents agent in agents)
                     {
                         DBRepository DBCreateObj = new DBRepository();
                         DBCreateObj.CreateDB();
              
-                        DBRepository rep = new DBRepository();
                         DBCreateObj.CreateTable();
 
                         var db = DependencyService.Get<ISQLite>().GetConnection();
@@ -128,10 +115,10 @@ namespace iReports360.Views.Login
                         db.DeleteAll<UsersM>();
                         DBCreateObj.InsertUser(agent.password, agent.Login, agent.id, type, int.Parse(KeyEntry.Text), Company.ToString());
                         var ids = DBCreateObj.GetUsersID();
-                        await GetDoubles(int.Parse(ids.ToString()));
-                        await GetVisitsTypes(int.Parse(ids.ToString()));
-                        await GetContacts(int.Parse(ids.ToString()));
-                        await GetProducts(int.Parse(ids.ToString()));
+                        await GetDoubles(int.Parse(ids));
+                        await GetVisitsTypes(int.Parse(ids));
+                        await GetContacts(int.Parse(ids));
+                        await GetProducts(int.Parse(ids));
 
                         ShowToast.ShowAsInfo("Account created successfully.");
 
@@ -166,76 +153,59 @@ namespace iReports360.Views.Login
         {
             var db = DependencyService.Get<ISQLite>().GetConnection();
             db.DeleteAll<Doubles>();
-            DBRepository update = new DBRepository();
-            var conname = update.GetConName(int.Parse(KeyEntry.Text));
+            DBRepository dbr = new DBRepository();
+            var conname = dbr.GetConName(int.Parse(KeyEntry.Text));
 
             HttpClient client = new HttpClient();
 
 
-            var content = new StringContent(JsonConvert.SerializeObject(""));
-
-            content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
-            var pass = PasswordEntry.Text;
-
             var url = conname.ToString() + "/Doubles?UserID=" + ID;
             HttpResponseMessage response = await client.GetAsync(url);
             response.EnsureSuccessStatusCode();
-            var heade = response.Headers;
 
 
             var responseJsonString = await response.Content.ReadAsStringAsync();
 
-            List<Doubles> cn = new List<Doubles>();
-            cn = JsonConvert.DeserializeObject<List<Doubles>>(responseJsonString) ?? new List<Doubles>();
-            if (cn.Count > 0)
+            List<Doubles> doubles = JsonConvert.DeserializeObject<List<Doubles>>(responseJsonString) ?? new List<Doubles>();
+            if (doubles.Count > 0)
             {
-                foreach (Doubles agent in cn)
+                foreach (Doubles agent in doubles)
                 {
-                    DBRepository eftd = new DBRepository();
-                    eftd.AddDoubles(agent.RealName, agent.Id);
+                    dbr.AddDoubles(agent.RealName, agent.Id);
 
                 }
             }
         }
         private async Task GetVisitsTypes(int ID)
         {
-            DBRepository update = new DBRepository();
-            var conname = update.GetConName(int.Parse(KeyEntry.Text));
+            DBRepository dbr = new DBRepository();
+            var conname = dbr.GetConName(int.Parse(KeyEntry.Text));
             var db = DependencyService.Get<ISQLite>().GetConnection();
             db.DeleteAll<VisitTypes>();
             HttpClient client = new HttpClient();
 
 
-            var content = new StringContent(JsonConvert.SerializeObject(""));
-
-            content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
-            var pass = PasswordEntry.Text;
-
             var url = conname.ToString() + "/VisitsType?UserID=" + ID;
             HttpResponseMessage response = await client.GetAsync(url);
             response.EnsureSuccessStatusCode();
-            var heade = response.Headers;
 
 
             var responseJsonString = await response.Content.ReadAsStringAsync();
 
-            List<VisitTypes> cn = new List<VisitTypes>();
-            cn = JsonConvert.DeserializeObject<List<VisitTypes>>(responseJsonString) ?? new List<VisitTypes>();
-            if (cn.Count > 0)
+            List<VisitTypes> visitTypes = JsonConvert.DeserializeObject<List<VisitTypes>>(responseJsonString) ?? new List<VisitTypes>();
+            if (visitTypes.Count > 0)
             {
-                foreach (VisitTypes agent in cn)
+                foreach (VisitTypes visitType in visitTypes)
                 {
-                    DBRepository eftd = new DBRepository();
-                    var dbn = DependencyService.Get<ISQLite>().GetConnection();
-                    eftd.AddVisitype(agent.VisitType1, agent.VisitTypeID);
+                    dbr.AddVisitype(visitType.VisitType1, visitType.VisitTypeID);
 
                 }
             }
         }
         private async Task GetProducts(int ID)
         {
-            DBRepository update = new DBRepository();
-            var conname = update.GetConName(int.Parse(KeyEntry.Text));
+            DBRepository dbr = new DBRepository();
+            var conname = dbr.GetConName(int.Parse(KeyEntry.Text));
 
 
             var db = DependencyService.Get<ISQLite>().GetConnection();
@@ -244,35 +214,27 @@ namespace iReports360.Views.Login
             HttpClient client = new HttpClient();
 
 
-            var content = new StringContent(JsonConvert.SerializeObject(""));
-
-            content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
-            var pass = PasswordEntry.Text;
-
             var url = conname.ToString() + "/Products?UserID=" + ID;
             HttpResponseMessage response = await client.GetAsync(url);
             response.EnsureSuccessStatusCode();
-            var heade = response.Headers;
 
 
             var responseJsonString = await response.Content.ReadAsStringAsync();
 
-            List<Products> cn = new List<Products>();
-            cn = JsonConvert.DeserializeObject<List<Products>>(responseJsonString) ?? new List<Products>();
-            if (cn.Count > 0)
+            List<Products> products = JsonConvert.DeserializeObject<List<Products>>(responseJsonString) ?? new List<Products>();
+            if (products.Count > 0)
             {
-                foreach (Products agent in cn)
+                foreach (Products product in products)
                 {
-                    DBRepository eftd = new DBRepository();
-                    eftd.AddProducts(agent.Id, agent.Product1, agent.LineId);
+                    dbr.AddProducts(product.Id, product.Product1, product.LineId);
 
                 }
             }
         }
         private async Task GetContacts(int ID)
         {
-            DBRepository update = new DBRepository();
-            var conname = update.GetConName(int.Parse(KeyEntry.Text));
+            DBRepository dbr = new DBRepository();
+            var conname = dbr.GetConName(int.Parse(KeyEntry.Text));
 
 
             var db = DependencyService.Get<ISQLite>().GetConnection();
@@ -281,28 +243,19 @@ namespace iReports360.Views.Login
             HttpClient client = new HttpClient();
 
 
-            var content = new StringContent(JsonConvert.SerializeObject(""));
-
-            content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
-            var pass = PasswordEntry.Text;
-
             var url = conname.ToString() + "/ContactsList?UserID=" + ID;
             HttpResponseMessage response = await client.GetAsync(url);
             response.EnsureSuccessStatusCode();
-            var heade = response.Headers;
 
 
             var responseJsonString = await response.Content.ReadAsStringAsync();
 
-            List<Contacts> cn = new List<Contacts>();
-            cn = JsonConvert.DeserializeObject<List<Contacts>>(responseJsonString) ?? new List<Contacts>();
-            if (cn.Count > 0)
+            List<Contacts> contacts = JsonConvert.DeserializeObject<List<Contacts>>(responseJsonString) ?? new List<Contacts>();
+            if (contacts.Count > 0)
             {
-                foreach (Contacts agent in cn)
+                foreach (Contacts contact in contacts)
                 {
-                    DBRepository eftd = new DBRepository();
-                    var dbn = DependencyService.Get<ISQLite>().GetConnection();
-                    eftd.AddContact(agent.ContactID, agent.ContactName, agent.Speciality,agent.Address,agent.City,agent.Phone,agent.Place,agent.Typ,0,agent.Region,agent.Pharma, agent.Grade);
+                    dbr.AddContact(contact.ContactID, contact.ContactName, contact.Speciality,contact.Address,contact.City,contact.Phone,contact.Place,contact.Typ,0,contact.Region,contact.Pharma, contact.Grade);
 
                 }
             }
