@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using iReports360.Data;
@@ -36,8 +35,7 @@ namespace iReports360.Views.HomePage
             NavigationPage navigationPage = masterDetailPage.Detail as NavigationPage;
             masterDetailPage.IsPresented = false;
 
-            var eee = value as string;
-            switch (eee)
+            switch (value as string)
             {
                 case "1":
                 {
@@ -93,8 +91,6 @@ namespace iReports360.Views.HomePage
                 }
                 case "9":
                 {                
-                    var dbrepository = new DBRepository();
-
                     var conn1 = DependencyService.Get<ISQLite>().GetConnection();
 
                     conn1.DeleteAll<UsersM>();
@@ -117,7 +113,6 @@ namespace iReports360.Views.HomePage
             PopupNavigation.PushAsync(loadingPage);
             try
             {
-                var dbr = new DBRepository();
                 var conn = DependencyService.Get<ISQLite>().GetConnection();
 
                 conn.DeleteAll<Doubles>();
@@ -152,28 +147,21 @@ namespace iReports360.Views.HomePage
                 var dbr3 = new DBRepository();
                 var getConName = dbr3.GetConName(int.Parse(dbr3.GetSiteCode(0)));
 
-                var conn1 = DependencyService.Get<ISQLite>().GetConnection();
                 var httpClient = new HttpClient();
                 var uri = getConName.ToString() + "/ProductsMaterial?UserID=" + dbr3.GetUsersID();
-                var resultat = new StringContent(JsonConvert.SerializeObject(""));
-                resultat.Headers.ContentType = new MediaTypeHeaderValue("application/json");
-                var resultt = await httpClient.GetAsync(uri);
-                resultt.EnsureSuccessStatusCode();
-                var header = resultt.Headers;
-                string rests = await resultt.Content.ReadAsStringAsync();
+                var response = await httpClient.GetAsync(uri);
+                response.EnsureSuccessStatusCode();
+                string responseBody = await response.Content.ReadAsStringAsync();
 
                 List<ProductsMaterial> downloadList = new List<ProductsMaterial>();
-                downloadList = JsonConvert.DeserializeObject<List<ProductsMaterial>>(rests) ?? new List<ProductsMaterial>();
+                downloadList = JsonConvert.DeserializeObject<List<ProductsMaterial>>(responseBody) ?? new List<ProductsMaterial>();
                 if (downloadList.Count > 0)
                 {
                     var downloadURL = dbr3.DownloadURL(int.Parse(dbr3.GetSiteCode(0)));
                     foreach (var product in downloadList)
                     {
                         var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "ProductsMterials");
-                        var dbrr = new DBRepository();
-
-                        var conne = DependencyService.Get<ISQLite>().GetConnection();
-                        dbrr.AddProductsMaterial(product.Product, product.ProductID, product.MatDesc, product.MatURL,
+                        dbr3.AddProductsMaterial(product.Product, product.ProductID, product.MatDesc, product.MatURL,
                             product.MatSize, path + "/" + product.MatURL);
                         FileUrl = downloadURL + product.MatURL;
                         await CreateDirectory(FileUrl, product.MatURL);
@@ -223,21 +211,17 @@ namespace iReports360.Views.HomePage
             string getConName = dbr3.GetConName(int.Parse(dbr3.GetSiteCode(0)));
             var httpClient = new HttpClient();
             var uri = getConName.ToString() + "/Doubles?UserID=" + ID.ToString();
-            var resultat = new StringContent(JsonConvert.SerializeObject(""));
-            resultat.Headers.ContentType = new MediaTypeHeaderValue("application/json");
-            var resultt = await httpClient.GetAsync(uri);
-            resultt.EnsureSuccessStatusCode();
-            var header = resultt.Headers;
-            string rests = await resultt.Content.ReadAsStringAsync();
+            var response = await httpClient.GetAsync(uri);
+            response.EnsureSuccessStatusCode();
+            string responseBody = await response.Content.ReadAsStringAsync();
 
             List<Doubles> myDoubles = new List<Doubles>();
-            myDoubles = JsonConvert.DeserializeObject<List<Doubles>>(rests) ?? new List<Doubles>();
+            myDoubles = JsonConvert.DeserializeObject<List<Doubles>>(responseBody) ?? new List<Doubles>();
             if (myDoubles.Count > 0)
             {
                 foreach (var dt in myDoubles)
                 {
-                    var dbr = new DBRepository();
-                    dbr.AddDoubles(dt.RealName, dt.Id);
+                    dbr3.AddDoubles(dt.RealName, dt.Id);
                 }
             }
         }
@@ -250,23 +234,17 @@ namespace iReports360.Views.HomePage
             conn.DeleteAll<VisitTypes>();
             var httpClient = new HttpClient();
             var uri = getConName.ToString() + "/VisitsType?UserID=" + ID.ToString();
-            var resultat = new StringContent(JsonConvert.SerializeObject(""));
-            resultat.Headers.ContentType = new MediaTypeHeaderValue("application/json");
-            var resultt = await httpClient.GetAsync(uri);
-            resultt.EnsureSuccessStatusCode();
-            var header = resultt.Headers;
-            string rests = await resultt.Content.ReadAsStringAsync();
+            var response = await httpClient.GetAsync(uri);
+            response.EnsureSuccessStatusCode();
+            string responseBody = await response.Content.ReadAsStringAsync();
 
             List<VisitTypes> myVisitTypes = new List<VisitTypes>();
-            myVisitTypes = JsonConvert.DeserializeObject<List<VisitTypes>>(rests) ?? new List<VisitTypes>();
+            myVisitTypes = JsonConvert.DeserializeObject<List<VisitTypes>>(responseBody) ?? new List<VisitTypes>();
             if (myVisitTypes.Count > 0)
             {
                 foreach (var dt in myVisitTypes)
                 {
-                    var dbr = new DBRepository();
-
-                    var conn2 = DependencyService.Get<ISQLite>().GetConnection();
-                    dbr.AddVisitype(dt.VisitType1, dt.VisitTypeID);
+                    dbr3.AddVisitype(dt.VisitType1, dt.VisitTypeID);
                 }
             }
         }
@@ -279,21 +257,17 @@ namespace iReports360.Views.HomePage
             conn.DeleteAll<Products>();
             var httpClient = new HttpClient();
             var uri = getConName.ToString() + "/Products?UserID=" + ID.ToString();
-            var resultat = new StringContent(JsonConvert.SerializeObject(""));
-            resultat.Headers.ContentType = new MediaTypeHeaderValue("application/json");
-            var resultt = await httpClient.GetAsync(uri);
-            resultt.EnsureSuccessStatusCode();
-            var header = resultt.Headers;
-            string rests = await resultt.Content.ReadAsStringAsync();
+            var response = await httpClient.GetAsync(uri);
+            response.EnsureSuccessStatusCode();
+            string responseBody = await response.Content.ReadAsStringAsync();
 
             List<Products> myProducts = new List<Products>();
-            myProducts = JsonConvert.DeserializeObject<List<Products>>(rests) ?? new List<Products>();
+            myProducts = JsonConvert.DeserializeObject<List<Products>>(responseBody) ?? new List<Products>();
             if (myProducts.Count > 0)
             {
                 foreach (var dt in myProducts)
                 {
-                    var dbr = new DBRepository();
-                    dbr.AddProducts(dt.Id, dt.Product1, dt.LineId);
+                    dbr3.AddProducts(dt.Id, dt.Product1, dt.LineId);
                 }
             }
         }
@@ -306,23 +280,17 @@ namespace iReports360.Views.HomePage
             conn.DeleteAll<Contacts>();
             var httpClient = new HttpClient();
             var uri = getConName.ToString() + "/ContactsList?UserID=" + ID.ToString();
-            var resultat = new StringContent(JsonConvert.SerializeObject(""));
-            resultat.Headers.ContentType = new MediaTypeHeaderValue("application/json");
-            var resultt = await httpClient.GetAsync(uri);
-            resultt.EnsureSuccessStatusCode();
-            var header = resultt.Headers;
-            string rests = await resultt.Content.ReadAsStringAsync();
+            var response = await httpClient.GetAsync(uri);
+            response.EnsureSuccessStatusCode();
+            string responseBody = await response.Content.ReadAsStringAsync();
 
             List<Contacts> myContacts = new List<Contacts>();
-            myContacts = JsonConvert.DeserializeObject<List<Contacts>>(rests) ?? new List<Contacts>();
+            myContacts = JsonConvert.DeserializeObject<List<Contacts>>(responseBody) ?? new List<Contacts>();
             if (myContacts.Count > 0)
             {
                 foreach (var dt in myContacts)
                 {
-                    var dbr = new DBRepository();
-
-                    var conn2 = DependencyService.Get<ISQLite>().GetConnection();
-                    dbr.AddContact(dt.ContactID, dt.ContactName, dt.Speciality, dt.Address, dt.City, dt.Phone,
+                    dbr3.AddContact(dt.ContactID, dt.ContactName, dt.Speciality, dt.Address, dt.City, dt.Phone,
                         dt.Place, dt.Typ, 0, dt.Region, dt.Pharma, dt.Grade);
                 }
             }
