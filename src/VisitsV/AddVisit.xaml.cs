@@ -25,11 +25,11 @@ namespace iReports360.Views.VisitsV
             BindingContext = new VisitsVM();
             VisitDate.Text = DateTime.Now.ToString();
            
-                List<string> compAccType = new List<string>
+                List<string> callTypes = new List<string>
                  {
                      "Individual", "Double",
                  };
-            CallType.ItemsSource = compAccType;
+            CallType.ItemsSource = callTypes;
             var connection = new SQLiteConnection(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "iReports360.db3"), true);
             connection.DeleteAll<Sqlite.VisitsProductsTMP>();
             connection.Close();
@@ -91,7 +91,7 @@ namespace iReports360.Views.VisitsV
                 {
                     Portable.ShowToast.ShowAsError("AM/PM is required ");
                 }
-                else if (CallType.SelectedIndex.ToString() == "1" & string.IsNullOrEmpty(DoubleEntry.Text))
+                else if (CallType.SelectedIndex == 1 & string.IsNullOrEmpty(DoubleEntry.Text))
                 {
                     Portable.ShowToast.ShowAsError("Double name is required ");
                 }
@@ -101,16 +101,16 @@ namespace iReports360.Views.VisitsV
                 }
                 else
                 {
-                    int CallTypee = 0;
-                    int DoubleIDE = 0;
+                    int callType = 0;
+                    int doubleID = 0;
                     if (CallType.SelectedIndex == 1)
                     {
-                        CallTypee = 2;
-                        DoubleIDE = int.Parse(DoubleIDEntry.Text);
+                        callType = 2;
+                        doubleID = int.Parse(DoubleIDEntry.Text);
                     }
                     else
                     {
-                        CallTypee = 1;
+                        callType = 1;
                     }
                     int ID = new Random().Next(1000000, 100000000);
                     var connection = new SQLiteConnection(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "iReports360.db3"), true);
@@ -130,12 +130,11 @@ namespace iReports360.Views.VisitsV
                     }
                     visit.VisitType = int.Parse(VisitTypeEntryID.Text);
                     visit.AMPM = AMPM.Text;
-                    visit.CallType = CallTypee;
-                    visit.DoubleID = DoubleIDE;
+                    visit.CallType = callType;
+                    visit.DoubleID = doubleID;
                     connection.Insert(visit);
 
 
-                    var visitID = connection.Table<Sqlite.Visits>().First().Id;
                     //VISIT PRODUCTS
                     Sqlite.VisitsProducts VisitDosage = new Sqlite.VisitsProducts();
 
@@ -154,7 +153,6 @@ namespace iReports360.Views.VisitsV
                     connection.DeleteAll<Sqlite.VisitsProductsTMP>();
                     connection.Close();
                     Portable.ShowToast.ShowAsInfo("Visit Saved Successfully");
-                    var mp = Application.Current.MainPage;
                     Navigation.PushAsync(new AllVisitsV());
                 }
 

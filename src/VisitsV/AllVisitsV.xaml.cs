@@ -45,45 +45,35 @@ namespace iReports360.Views.VisitsV
             try
             {
                 PopupNavigation.PushAsync(loadingPage);
-                DBRepository.CheckInternetConnection();
                 if (DBRepository.CheckInternetConnection())
                 {
                     string _dbPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "iReports360.db3");
                     var db = new SQLiteConnection(_dbPath);
-                    var resPay = db.Table<Visits>();
+                    var visits = db.Table<Visits>();
 
                     DBRepository dbr3 = new DBRepository();
 
                     string APIURL = dbr3.GetConName(int.Parse(dbr3.GetSiteCode(0)));
-                    foreach (var item in resPay)
+                    foreach (var item in visits)
                     {
                         #region
 
-                        HttpClient clint = new HttpClient();
-                        var content2 = new StringContent(JsonConvert.SerializeObject(""));
-                        content2.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
+                        HttpClient client = new HttpClient();
                         string datetimetostr = item.VisitDate.ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
                         string URL = APIURL.ToString() + "/Visits/AddVisit?id=" + item.Id.ToString() + "&VisitDate=" + datetimetostr + "&AgentID=" + int.Parse(dbr3.GetUsersID()).ToString() + "" + "&ContactID=" + item.ContactID.ToString() + "&Comment=" + Uri.EscapeDataString(item.Comment ?? "") + "&NextVisit=01/01/2019&VisitType=" + item.VisitType.ToString() + "&CallType=" + item.CallType.ToString() + "&DoubleID=" + item.DoubleID.ToString() + "&AMPM=" + item.AMPM;
-                        var response2 = await clint.GetAsync(URL);
+                        var response2 = await client.GetAsync(URL);
                         response2.EnsureSuccessStatusCode();
-                        var responseHeaders = response2.Headers;
-                        string httpResponseBody = await response2.Content.ReadAsStringAsync();
-                        Visits Cuser = db.Get<Visits>(item.Id);
-                        db.Delete(Cuser);
+                        Visits visit = db.Get<Visits>(item.Id);
+                        db.Delete(visit);
 
                         var resProducts = db.Table<VisitsProducts>().Where(p => p.VisitId == item.Id);
                         foreach (var data in resProducts)
                         {
 
 
-                            HttpClient clint1 = new HttpClient();
-                            var content21 = new StringContent(JsonConvert.SerializeObject(""));
-                            content21.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
                             string URL1 = APIURL.ToString() + "/AddProducts/AddProducts?VisitId=" + data.VisitId.ToString() + "&ProductID=" + data.ProductID.ToString() + "&Samples=" + data.Samples.ToString() + "&Flg=0 &Comment=0&Stock=0&Rosheta=0&Visibility=0";
-                            var response21 = await clint1.GetAsync(URL1);
+                            var response21 = await client.GetAsync(URL1);
                             response21.EnsureSuccessStatusCode();
-                            var responseHeaders1 = response21.Headers;
-                            string httpResponseBody1 = await response21.Content.ReadAsStringAsync();
 
                         }
 
