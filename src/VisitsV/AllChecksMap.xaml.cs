@@ -43,10 +43,9 @@ namespace iReports360.Views.VisitsV
             }
         
 
-            var Dbfilearc = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "iReports360.db3");
-            var conn = new SQLiteConnection(Dbfilearc, storeDateTimeAsTicks: true);
+            var dbPath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "iReports360.db3");
+            var conn = new SQLiteConnection(dbPath, storeDateTimeAsTicks: true);
 
-            var a1 =  conn.Table<CheckInOutV>();
             conn.Close();
 
             DBRepository dbr = new DBRepository();
@@ -89,10 +88,10 @@ namespace iReports360.Views.VisitsV
                 if (myitems.Count > 0)
                 {
 
-                    foreach (var xxx in myitems)
+                    foreach (var check in myitems)
                     {
 
-                        dbr3.AddCheckINOnline(xxx.ContactName, xxx.ContactID, xxx.CheckDate, xxx.CheckIN_Time, xxx.CheckIN_Lat, xxx.CheckIN_Lon, xxx.CheckIN_Address, xxx.RealName);
+                        dbr3.AddCheckINOnline(check.ContactName, check.ContactID, check.CheckDate, check.CheckIN_Time, check.CheckIN_Lat, check.CheckIN_Lon, check.CheckIN_Address, check.RealName);
 
                     }
                 }
@@ -100,32 +99,31 @@ namespace iReports360.Views.VisitsV
 
 
 
-                var Dbfilearc = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "iReports360.db3");
-                var conn = new SQLiteConnection(Dbfilearc, storeDateTimeAsTicks: true);
-                var a1 = conn.Table<ChecksOnline>();
+                var dbPath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "iReports360.db3");
+                var conn = new SQLiteConnection(dbPath, storeDateTimeAsTicks: true);
                 conn.Close();
 
                 double la = 0;
                 double lo = 0;
 
 
-                foreach (var xx in myitems)
+                foreach (var check in myitems)
                 {
                 
 
-                    la = Convert.ToDouble(xx.CheckIN_Lat, CultureInfo.InvariantCulture);
-                    lo = Convert.ToDouble(xx.CheckIN_Lon, CultureInfo.InvariantCulture);
+                    la = Convert.ToDouble(check.CheckIN_Lat, CultureInfo.InvariantCulture);
+                    lo = Convert.ToDouble(check.CheckIN_Lon, CultureInfo.InvariantCulture);
 
-                    var snipit = xx.ContactName + " ," + xx.CheckIN_Time.ToString("HH:mm:ss") + " ," + xx.CheckIN_Address;
+                    var snippet = check.ContactName + " ," + check.CheckIN_Time.ToString("HH:mm:ss") + " ," + check.CheckIN_Address;
 
                     Position pos = new Position(la, lo);
                     var pin = new Pin
                     {
                         Type = PinType.Generic,
                         Position = pos,
-                        Label = xx.RealName,
+                        Label = check.RealName,
 
-                        Address = snipit,
+                        Address = snippet,
                         Icon = BitmapDescriptorFactory.DefaultMarker(Color.DarkRed)
 
                     };
@@ -196,9 +194,9 @@ namespace iReports360.Views.VisitsV
 
         async void ListView_ItemTapped(object sender, Syncfusion.ListView.XForms.ItemTappedEventArgs e)
         {
-            var Item1 = e.ItemData as ChecksOnline;
+            var check = e.ItemData as ChecksOnline;
 
-            Navigation.PushAsync(new CheckInOut.CheckIN_EDT2(Item1.Id));
+            Navigation.PushAsync(new CheckInOut.CheckIN_EDT2(check.Id));
 
         }
 
@@ -206,7 +204,6 @@ namespace iReports360.Views.VisitsV
         void DatePicker1_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
 
-            DBRepository dbs = new DBRepository();
 
         }
 

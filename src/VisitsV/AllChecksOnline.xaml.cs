@@ -62,17 +62,11 @@ namespace iReports360.Views.VisitsV
                 DependencyService.Get<ISQLite>().GetConnection().DeleteAll<Data.ChecksOnline>();
                 var con = dbr.GetConName(int.Parse(dbr.GetSiteCode(0)));
                 HttpClient httpClient = new HttpClient();
-                var postData = new StringContent(JsonConvert.SerializeObject(""));
-                postData.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
                 String url = "" + con.ToString() + "/CheckView?UserID=" + ID + "&dt=" + dt;
                 HttpResponseMessage httpResponse = await httpClient.GetAsync(url);
                 httpResponse.EnsureSuccessStatusCode();
-                var headers = httpResponse.Headers;
-                var responsee = await httpResponse.Content.ReadAsStringAsync();
-                var PurchasedItems = new List<Data.ChecksOnline>();
-                List<Data.ChecksOnline> checks = new List<Data.ChecksOnline>();
-                var responseCheck = JsonConvert.DeserializeObject<List<Data.ChecksOnline>>(responsee) ?? new List<Data.ChecksOnline>();
-                checks = responseCheck;
+                var responseBody = await httpResponse.Content.ReadAsStringAsync();
+                List<Data.ChecksOnline> checks = JsonConvert.DeserializeObject<List<Data.ChecksOnline>>(responseBody) ?? new List<Data.ChecksOnline>();
                 if (checks.Count > 0)
                 {
                     foreach (Data.ChecksOnline check in checks)
@@ -109,16 +103,10 @@ namespace iReports360.Views.VisitsV
             DependencyService.Get<ISQLite>().GetConnection().DeleteAll<Data.ChecksOnline>();
             var con = dbr.GetConName(int.Parse(dbr.GetSiteCode(0)));
             HttpClient httpClient = new HttpClient();
-            var postData = new StringContent(JsonConvert.SerializeObject(""));
-            postData.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
             String url = "" + con.ToString() + "/CheckView?UserID=" + ID + "&dt=" + dt;
             HttpResponseMessage httpResponse = await httpClient.GetAsync(url);
-            var headers = httpResponse.Headers;
-            var responsee = await httpResponse.Content.ReadAsStringAsync();
-            var PurchasedItems = new List<Data.ChecksOnline>();
-            List<Data.ChecksOnline> checks = new List<Data.ChecksOnline>();
-            var responseCheck = JsonConvert.DeserializeObject<List<Data.ChecksOnline>>(responsee);
-            checks = responseCheck;
+            var responseBody = await httpResponse.Content.ReadAsStringAsync();
+            List<Data.ChecksOnline> checks = JsonConvert.DeserializeObject<List<Data.ChecksOnline>>(responseBody);
             if (checks.Count > 0)
             {
                 foreach (Data.ChecksOnline check in checks)
@@ -165,7 +153,6 @@ namespace iReports360.Views.VisitsV
 
         void DatePicker1_PropertyChanged(System.Object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            DBRepository dbr = new DBRepository();
         }
 
         private async void ListView_ItemTapped(object sender, Syncfusion.ListView.XForms.ItemTappedEventArgs e)

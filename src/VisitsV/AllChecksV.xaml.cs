@@ -25,8 +25,8 @@ namespace iReports360.Views.VisitsV
     
             var db = new SQLiteConnection(System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "iReports360.db3"));
 
-            var iReports = db.Table<Data.CheckInOutV>();
-            listView.ItemsSource = iReports.ToList();
+            var checks = db.Table<Data.CheckInOutV>();
+            listView.ItemsSource = checks.ToList();
             db.Close();
 
 
