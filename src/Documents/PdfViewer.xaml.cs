@@ -15,8 +15,6 @@ namespace iReports360.Views.Documents
             InitializeComponent();
             var path = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "ProductsMterials"), "dd.pdf");
             Stream fileStream = new MemoryStream(File.ReadAllBytes(path));
-            Assembly assembly = typeof(App).GetTypeInfo().Assembly;
-            Stream inputStream = assembly.GetManifestResourceStream(path);
             pdfViewerControl.LoadDocument(fileStream);
 
         }

@@ -23,10 +23,10 @@ namespace iReports360.Views.Documents
             InitializeComponent();
 
             BindingContext = new MaterialVM();
-            var contactDB = new SQLite.SQLiteConnection(System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "iReports360.db3"), storeDateTimeAsTicks: true);
+            var db = new SQLite.SQLiteConnection(System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "iReports360.db3"), storeDateTimeAsTicks: true);
 
-            var pt = contactDB.Table<ProductsMaterial>().OrderBy(a => a.Id).ToList();
-            contactDB.Close();
+            var pt = db.Table<ProductsMaterial>().OrderBy(a => a.Id).ToList();
+            db.Close();
 
             listView.ItemsSource = pt.ToList();
         }
@@ -70,8 +70,8 @@ namespace iReports360.Views.Documents
             if (searchBar == null || searchBar.Text == null)
                 return true;
 
-            var contact = obj as ProductsMaterial;
-            if (contact.Product.ToLower().Contains(searchBar.Text.ToLower()) || contact.Product.ToString().ToLower().Contains(searchBar.Text.ToLower()))
+            var material = obj as ProductsMaterial;
+            if (material.Product.ToLower().Contains(searchBar.Text.ToLower()) || material.Product.ToString().ToLower().Contains(searchBar.Text.ToLower()))
             {
                 return true;
             }

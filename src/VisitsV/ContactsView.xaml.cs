@@ -29,14 +29,12 @@ namespace iReports360.Views.VisitsV
 
             BindingContext = new VisitsVM();
 
-            var ContactSqlite = new SQLiteConnection(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "iReports360.db3"))
+            var contacts = new SQLiteConnection(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "iReports360.db3"))
                 .Table<Contacts>()
                 .OrderBy(a => a.Id)
                 .ToList();
 
-            var sqliteResult = ContactSqlite;
-
-            listView.ItemsSource = sqliteResult.ToList();
+            listView.ItemsSource = contacts.ToList();
         }
 
 
@@ -46,8 +44,6 @@ namespace iReports360.Views.VisitsV
 
             ContactNameV.Text = detail.ContactName;
             ContactIDV.Text = detail.ContactID.ToString();
-
-            var vist = new VistTypesView();
 
             BindingContext = this;
 
@@ -69,9 +65,9 @@ namespace iReports360.Views.VisitsV
             if ((searchBar == null) || (searchBar.Text == null))
                 return true;
 
-            var prodata = obj as Contacts;
+            var contact = obj as Contacts;
 
-            if ((prodata.ContactName.ToLower().Contains(searchBar.Text.ToLower())) ||(prodata.ContactName.ToString().ToLower().Contains(searchBar.Text.ToLower())))
+            if ((contact.ContactName.ToLower().Contains(searchBar.Text.ToLower())) ||(contact.ContactName.ToString().ToLower().Contains(searchBar.Text.ToLower())))
                 return true;
             else
                 return false;

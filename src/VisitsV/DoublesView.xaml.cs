@@ -32,7 +32,6 @@ namespace iReports360.Views.VisitsV
             var x = e.ItemData as Doubles;
             DoubleNameV.Text = x.RealName;
             DoubleIDV.Text = x.Id.ToString();
-            var vp = new VistTypesView();
             BindingContext = this;
             await PopupNavigation.RemovePageAsync(this);
         }

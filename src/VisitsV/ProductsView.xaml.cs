@@ -68,10 +68,10 @@ namespace iReports360.Views.VisitsV
             }
             else
             {
-                var linkData = obj as Sqlite.Products;
+                var product = obj as Sqlite.Products;
 
-                if (linkData.Product1.ToLower().Contains(this.searchBar.Text.ToLower()) ||
-                        linkData.Product1.ToLower().Contains(this.searchBar.Text.ToLower()))
+                if (product.Product1.ToLower().Contains(this.searchBar.Text.ToLower()) ||
+                        product.Product1.ToLower().Contains(this.searchBar.Text.ToLower()))
                     return true;
                 else
                     return false;

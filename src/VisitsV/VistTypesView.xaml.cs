@@ -41,7 +41,6 @@ namespace iReports360.Views.VisitsV
             var obj = e.ItemData as VisitTypes;
             VisitTypeEntry2.Text = obj.VisitType1;
             VisitTypeEntryID2.Text = obj.VisitTypeID.ToString();
-            new VistTypesView();
             BindingContext = this;
 
             await PopupNavigation.RemovePageAsync(this);
@@ -66,8 +65,8 @@ namespace iReports360.Views.VisitsV
             }
             else
             {
-                var T = obj as VisitTypes;
-                if (T.VisitType1.ToLower().Contains(searchBar.Text.ToLower()) || T.VisitType1.ToLower().Contains(searchBar.Text.ToLower()))
+                var visitType = obj as VisitTypes;
+                if (visitType.VisitType1.ToLower().Contains(searchBar.Text.ToLower()) || visitType.VisitType1.ToLower().Contains(searchBar.Text.ToLower()))
                 {
                     return true;
                 }
