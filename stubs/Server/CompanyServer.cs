@@ -1,4 +1,4 @@
-// Stand-in for the company's server API: answers each call the app makes (GAPS.md section D) from its store,
+// Stand-in for the company's server API: answers each call the app makes from its store,
 // for the asking UserID, and records the visits, visit products and check-ins the app sends.
 using System.Globalization;
 
