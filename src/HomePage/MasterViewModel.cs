@@ -164,7 +164,7 @@ namespace iReports360.Views.HomePage
                         dbr3.AddProductsMaterial(product.Product, product.ProductID, product.MatDesc, product.MatURL,
                             product.MatSize, path + "/" + product.MatURL);
                         FileUrl = downloadURL + product.MatURL;
-                        await CreateDirectory(FileUrl, product.MatURL);
+                        await DownloadFile(FileUrl, product.MatURL);
                     }
                 }
                 ShowToast.ShowAsInfo("All materials downloaded successfully.");
@@ -177,7 +177,7 @@ namespace iReports360.Views.HomePage
         }
 
         private string FileUrl = "";
-        public async Task CreateDirectory(string file, string fileName)
+        public async Task DownloadFile(string file, string fileName)
         {
             try
             {
